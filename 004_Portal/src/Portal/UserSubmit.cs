@@ -37,10 +37,10 @@ namespace Portal
             tabs = loginBLL.checkToPCNO(PCNO, 0, "webclient", Brivora.Brivora.AddKey("webclient"));
             if (tabs.Rows.Count == 1)
             {
-                txtCompany.Text = tabs.Rows[0]["btccompany"].ToString();
+                txtCompany.Text = tabs.Rows[0]["Company"].ToString();
                 txtPhone.Text = tabs.Rows[0]["phone"].ToString();
-                txtUser.Text = tabs.Rows[0]["userpcno"].ToString();
-                txtuserName.Text = tabs.Rows[0]["userName"].ToString();
+                txtUser.Text = tabs.Rows[0]["NiCheng"].ToString();
+                txtuserName.Text = tabs.Rows[0]["name"].ToString();
             }
             else if (tabs.Rows.Count > 1)
             {

@@ -26,6 +26,7 @@ namespace Portal
             this.ButBrowseInPath = new DevComponents.DotNetBar.ButtonX();
             this.btnSave = new DevComponents.DotNetBar.ButtonX();
             this.btnStart = new DevComponents.DotNetBar.ButtonX();
+            this.btnSend = new DevComponents.DotNetBar.ButtonX();
             this.fdrDialog = new System.Windows.Forms.FolderBrowserDialog();
             this.groupBox2 = new System.Windows.Forms.GroupBox();
             this.timerAttached = new System.Windows.Forms.Timer(this.components);
@@ -90,6 +91,17 @@ namespace Portal
             this.btnStart.TabStop = false;
             this.btnStart.Text = "开始";
             this.btnStart.Click += new System.EventHandler(this.btnStart_Click);
+            // 
+            // btnSend
+            // 
+            this.btnSend.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
+            this.btnSend.Location = new System.Drawing.Point(460, 89);
+            this.btnSend.Name = "btnSend";
+            this.btnSend.Size = new System.Drawing.Size(91, 29);
+            this.btnSend.TabIndex = 11;
+            this.btnSend.TabStop = false;
+            this.btnSend.Text = "供应商上传";
+            this.btnSend.Click += new System.EventHandler(this.btnSend_Click);
             // 
             // groupBox2
             // 
@@ -223,6 +235,7 @@ namespace Portal
             this.Controls.Add(this.DGVAttached);
             this.Controls.Add(this.groupBox2);
             this.Controls.Add(this.btnStart);
+            this.Controls.Add(this.btnSend);
             this.Controls.Add(this.labelX5);
             this.Controls.Add(this.txtTime);
             this.DoubleBuffered = true;
@@ -243,6 +256,7 @@ namespace Portal
         private DevComponents.DotNetBar.ButtonX ButBrowseInPath;
         private DevComponents.DotNetBar.ButtonX btnSave;
         private DevComponents.DotNetBar.ButtonX btnStart;
+        private DevComponents.DotNetBar.ButtonX btnSend;
         private System.Windows.Forms.FolderBrowserDialog fdrDialog;
         private System.Windows.Forms.GroupBox groupBox2;
         private System.Windows.Forms.Timer timerAttached;

@@ -1,4 +1,3 @@
-using AutoUpdate;
 using BLL;
 using DAL;
 using iTextSharp.text;
@@ -25,10 +24,11 @@ namespace Portal
     {
         #region 文档上传
         /// <summary>
-        /// Ends in a backslash, so file names are appended by plain concatenation.
+        /// Ends in the platform's directory separator, so file names are appended by plain
+        /// concatenation.
         /// </summary>
-        string cachePath = AppDomain.CurrentDomain.BaseDirectory + "Cache\\";//压缩文件缓存路径
-        string _url = "http://203.0.113.1:8014/api/AttachedUpload";//附件上传路径
+        string cachePath = AppDomain.CurrentDomain.BaseDirectory + "Cache" + Path.DirectorySeparatorChar;//压缩文件缓存路径
+        string _url = System.Configuration.ConfigurationManager.AppSettings["AttachedUploadUrl"];//附件上传路径
         private string password = "";
         private string icCardPas = "";
         private string declName = "";
@@ -74,9 +74,9 @@ namespace Portal
                 // With XmlResolver null, Load never fetches external DTDs or entities.
                 xd.XmlResolver = null;
                 xd.Load(AppDomain.CurrentDomain.BaseDirectory + "WatchPath.txt");
-                XmlNode xn = xd.SelectSingleNode("WatchPath");
+                XmlNode xn = xd.SelectSingleNode("configSchem/WatchPath");
                 if (xn != null)
-                    this.TBInPath.Text = xn.InnerText.Trim();
+                    this.TBInPath.Text = xn.InnerText.Trim().Replace("当前监控路径(不允许为空)：", "");
             }
     
             // Column names must match the DataPropertyName values "time" and "result" set in the
@@ -349,7 +349,7 @@ namespace Portal
                                             File.SetAttributes(destinationPath + "\\" + newName, FileAttributes.Normal);
                                         }
 
-                                        if (File.Exists(sourceFilePath))
+                                        if (File.Exists(sourceFilePath) && Path.GetFileName(sourceFilePath) != newName)//已是该名称则保留原文件
                                         {
                                             File.Copy(sourceFilePath, destinationPath + "\\" + newName, true);
                                             File.Delete(sourceFilePath);
@@ -835,10 +835,10 @@ namespace Portal
         private static PdfObject FindImageInPDFDictionary(PdfDictionary pg)
         {
             PdfDictionary res =
-              (PdfDictionary)PdfReader.GetPdfObject(pg.Get(PdfName.RESOURCES));
+              (PdfDictionary)PdfReader.GetPdfObject(pg.Get(PdfName.Resources));
 
             PdfDictionary xObject =
-              (PdfDictionary)PdfReader.GetPdfObject(res.Get(PdfName.XOBJECT));
+              (PdfDictionary)PdfReader.GetPdfObject(res.Get(PdfName.Xobject));
             if (xObject != null)
             {
                 foreach (PdfName name in xObject.Keys)
@@ -850,23 +850,49 @@ namespace Portal
                         PdfDictionary tg = (PdfDictionary)PdfReader.GetPdfObject(obj);
 
                         PdfName type =
-                          (PdfName)PdfReader.GetPdfObject(tg.Get(PdfName.SUBTYPE));
+                          (PdfName)PdfReader.GetPdfObject(tg.Get(PdfName.Subtype));
                         //image at the root of the pdf  
-                        if (PdfName.IMAGE.Equals(type))
+                        if (PdfName.Image.Equals(type))
                         {
 
                             return obj;
                         }//image inside a form  
-                        else if (PdfName.FORM.Equals(type))
+                        else if (PdfName.Form.Equals(type))
                             return FindImageInPDFDictionary(tg);
                         //image inside a group  
-                        else if (PdfName.GROUP.Equals(type))
+                        else if (PdfName.Group.Equals(type))
                             return FindImageInPDFDictionary(tg);
 
                     }
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// Writes the image that FindImageInPDFDictionary finds on the first page as a JPEG file at
+        /// jpgPath. When the page holds no image, nothing is written.
+        /// </summary>
+        private static void ExtractImagesFromPDF(string pdfFile, string jpgPath)
+        {
+            PdfReader pdf = new PdfReader(pdfFile);
+            try
+            {
+                PdfObject obj = FindImageInPDFDictionary(pdf.GetPageN(1));
+                if (obj != null)
+                {
+                    PrStream stream = (PrStream)PdfReader.GetPdfObject(obj);
+                    using (MemoryStream ms = new MemoryStream(PdfReader.GetStreamBytesRaw(stream)))
+                    using (System.Drawing.Image img = System.Drawing.Image.FromStream(ms))
+                    {
+                        img.Save(jpgPath, ImageFormat.Jpeg);
+                    }
+                }
+            }
+            finally
+            {
+                pdf.Close();
+            }
         }
 
         /// <summary>
@@ -1502,7 +1528,7 @@ namespace Portal
                     d.CreatePerson = dr["CreatePerson"].ToString();
                     d.CreateTime = Convert.ToDateTime(dr["CreateTime"].ToString());
                     d.CustomsCode = dr["CustomsCode"].ToString();
-                    d.EntryId = dr["EntryId"].ToString();
+                    d.EntryId = dr["PreEntryId"].ToString();
                     d.FileName = dr["FileName"].ToString();
                     d.Path = dr["Path"].ToString();
                     d.State = dr["State"].ToString();
@@ -1536,7 +1562,7 @@ namespace Portal
                 d.CreatePerson = dr["CreatePerson"].ToString();
                 d.CreateTime = Convert.ToDateTime(dr["CreateTime"].ToString());
                 d.CustomsCode = dr["CustomsCode"].ToString();
-                d.EntryId = dr["EntryId"].ToString();
+                d.EntryId = dr["PreEntryId"].ToString();
                 d.FileName = dr["FileName"].ToString();
                 d.Path = dr["Path"].ToString();
                 d.State = dr["State"].ToString();

@@ -1,0 +1,49 @@
+#!/usr/bin/env bash
+# Starts (start) or stops (stop) the stand-ins Portal.exe talks to, all on 127.0.0.1:
+#   8701 update site (stubs/update-site, python3 -m http.server)
+#   8702 WebAttached web service (006_DocAttachedService in the IIS stand-in stubs/WebHost)
+#   8703 JSON web API and attachment upload (stubs/webapi/server.py, files kept in run/received)
+# and creates the database files from 005_DAL/schema.sql when they are missing.
+# Logs and pids go to run/. Expects a build (dotnet build Portal.sln) to exist.
+set -u
+root=$(cd "$(dirname "$0")/.." && pwd)
+run=$root/run
+mkdir -p "$run"
+
+stop() {
+    for pid in "$run"/*.pid; do
+        [ -e "$pid" ] || continue
+        kill "$(cat "$pid")" 2>/dev/null
+        rm -f "$pid"
+    done
+}
+
+wait_port() {
+    for _ in $(seq 1 60); do
+        curl -s -o /dev/null "http://127.0.0.1:$1$2" && return 0
+        sleep 1
+    done
+    echo "stand-in on port $1 did not start; see $run" >&2
+    return 1
+}
+
+start() {
+    stop
+    mkdir -p "$root/006_DocAttachedService/App_Data" "$root/004_Portal/bin/Debug/Data"
+    for db in "$root/006_DocAttachedService/App_Data/Server.db" "$root/004_Portal/bin/Debug/Data/Local.db"; do
+        [ -e "$db" ] || sqlite3 "$db" < "$root/005_DAL/schema.sql"
+    done
+    python3 -m http.server 8701 --bind 127.0.0.1 --directory "$root/stubs/update-site" > "$run/update-site.log" 2>&1 &
+    echo $! > "$run/update-site.pid"
+    python3 "$root/stubs/webapi/server.py" 8703 "$run/received" > "$run/webapi.log" 2>&1 &
+    echo $! > "$run/webapi.pid"
+    MONO_IOMAP=all mono "$root/stubs/WebHost/bin/Debug/WebHost.exe" 8702 /DocAttachedService "$root/006_DocAttachedService" > "$run/webhost.log" 2>&1 &
+    echo $! > "$run/webhost.pid"
+    wait_port 8701 /UpdateList.xml && wait_port 8703 / && wait_port 8702 "/DocAttachedService/WebAttached.asmx?WSDL"
+}
+
+case "${1:-start}" in
+    start) start ;;
+    stop) stop ;;
+    *) echo "usage: $0 start|stop" >&2; exit 2 ;;
+esac

@@ -1,0 +1,29 @@
+#!/usr/bin/env bash
+# The README's test command: installs what is missing, builds every part, starts the stand-ins,
+# runs each tests/*.Tests assembly under Mono in Xvfb, and prints "N passed, N failed".
+set -u
+root=$(cd "$(dirname "$0")/.." && pwd)
+cd "$root"
+scripts/install.sh || exit 1
+dotnet build Portal.sln -nologo -v q -clp:ErrorsOnly || exit 1
+make -s -C stubs/native || exit 1
+trap 'scripts/stand-ins.sh stop' EXIT
+scripts/stand-ins.sh start || exit 1
+packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
+runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+passed=0
+failed=0
+for dll in tests/*/bin/Debug/*.Tests.dll; do
+    name=$(basename "$dll" .dll)
+    xml="$root/run/$name.xml"
+    rm -f "$xml"
+    (cd "$(dirname "$dll")" && MONO_IOMAP=all LD_LIBRARY_PATH="$root/stubs/native${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}" \
+        timeout 1200 xvfb-run -a -s "-screen 0 1024x768x24" mono "$runner" "$name.dll" -noshadow -xml "$xml")
+    counts=$(python3 -c 'import sys, xml.etree.ElementTree as t
+a = t.parse(sys.argv[1]).getroot().find("assembly")
+print(int(a.get("passed")), int(a.get("failed")) + int(a.get("errors")))' "$xml" 2>/dev/null) || counts="0 1"
+    passed=$((passed + ${counts% *}))
+    failed=$((failed + ${counts#* }))
+done
+echo "$passed passed, $failed failed"
+[ "$failed" -eq 0 ]
