@@ -5,8 +5,9 @@ set -u
 root=$(cd "$(dirname "$0")/.." && pwd)
 cd "$root"
 scripts/install.sh || exit 1
-dotnet build Portal.sln -nologo -v q -clp:ErrorsOnly || exit 1
+# The native stand-ins first: the TORDALOR projects copy them next to their assemblies.
 make -s -C stubs/native || exit 1
+dotnet build Portal.sln -nologo -v q -clp:ErrorsOnly || exit 1
 trap 'scripts/stand-ins.sh stop' EXIT
 scripts/stand-ins.sh start || exit 1
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
@@ -17,8 +18,7 @@ for dll in tests/*/bin/Debug/*.Tests.dll; do
     name=$(basename "$dll" .dll)
     xml="$root/run/$name.xml"
     rm -f "$xml"
-    (cd "$(dirname "$dll")" && MONO_IOMAP=all LD_LIBRARY_PATH="$root/stubs/native${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}" \
-        timeout 1200 xvfb-run -a -s "-screen 0 1024x768x24" mono "$runner" "$name.dll" -noshadow -xml "$xml")
+    (cd "$(dirname "$dll")" && MONO_IOMAP=all timeout 1200 xvfb-run -a -s "-screen 0 1024x768x24" mono "$runner" "$name.dll" -noshadow -xml "$xml")
     counts=$(python3 -c 'import sys, xml.etree.ElementTree as t
 a = t.parse(sys.argv[1]).getroot().find("assembly")
 print(int(a.get("passed")), int(a.get("failed")) + int(a.get("errors")))' "$xml" 2>/dev/null) || counts="0 1"

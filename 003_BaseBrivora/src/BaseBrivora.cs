@@ -219,8 +219,8 @@ namespace BaseBrivora
                 printrow++;
                 Currentrowpos += 1;
             }
-            e.Graphics.DrawString("制单人:"+author+"\0\0\0\0当前" + CurrentPagePos.ToString() + "页,共" + pagecount.ToString() +
-                "页\0\0\0\0\0",
+            e.Graphics.DrawString("制单人:"+author+"    当前" + CurrentPagePos.ToString() + "页,共" + pagecount.ToString() +
+                "页     ",
                 font, Brushes.Black, (PointF)new Point(leftpos, toppos + totalheight + 5));
             if (CurrentPagePos < pagecount)
             {
@@ -368,7 +368,7 @@ namespace BaseBrivora
                 byte[] bytes = System.Text.Encoding.GetEncoding(charset).GetBytes(chars[i].ToString());
                 for (int j = 0; j < bytes.Length; j++)
                 {
-                    str += System.Convert.ToString(bytes[j], 16);
+                    str += bytes[j].ToString("x2");
                 }
             }
             return str;
@@ -785,6 +785,7 @@ namespace BaseBrivora
                     resultBefore = fourDigitString + resultBefore;
                     resultBefore = resultBefore.Replace("零亿", "亿");
                     resultBefore = resultBefore.Replace("零万", "万");
+                    resultBefore = resultBefore.Replace("亿万", "亿");
                     resultBefore = resultBefore.Replace("零零", "零");
                     resultBefore = resultBefore.Replace("零零", "零");
                     return resultBefore;
@@ -841,7 +842,7 @@ namespace BaseBrivora
             resultFourDigit = resultFourDigit.Replace("零零", "零");
             resultFourDigit = resultFourDigit.Replace("零零", "零");
             resultFourDigit = resultFourDigit.Replace("零零", "零");
-            return resultFourDigit;
+            return resultFourDigit.TrimEnd('零');
         }
         private string convertThreeDigit(string fourDigit)
         {
@@ -852,7 +853,7 @@ namespace BaseBrivora
             resultFourDigit = resultFourDigit.Replace("零拾", "零");
             resultFourDigit = resultFourDigit.Replace("零零", "零");
             resultFourDigit = resultFourDigit.Replace("零零", "零");
-            return resultFourDigit;
+            return resultFourDigit.TrimEnd('零');
         }
         private string convertTwoDigit(string fourDigit)
         {
@@ -860,7 +861,7 @@ namespace BaseBrivora
             resultFourDigit = resultFourDigit + convertChinese(fourDigit.Substring(1, 1));
             resultFourDigit = resultFourDigit.Replace("零拾", "零");
             resultFourDigit = resultFourDigit.Replace("零零", "零");
-            return resultFourDigit;
+            return resultFourDigit.TrimEnd('零');
         }
         /// <summary>
         /// 处理小数点以后的数字

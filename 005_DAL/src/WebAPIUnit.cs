@@ -66,6 +66,7 @@ namespace DAL
                reqstream = webResponse.GetResponseStream();
                StreamReader sr = new StreamReader(reqstream);
                string responseText = sr.ReadToEnd();
+               webResponse.Close();//释放连接，否则同一地址的后续请求会一直等待空闲连接
                return responseText;
            }
            catch (Exception)

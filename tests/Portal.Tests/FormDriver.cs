@@ -157,7 +157,7 @@ namespace Portal.Tests
             {
                 connection.Open();
                 if (fresh)
-                    new SqliteCommand(File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "schema.sql"), connection).ExecuteNonQuery();
+                    new SqliteCommand(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql")), connection).ExecuteNonQuery();
                 DataTable table = new DataTable();
                 new SqliteDataAdapter(sql, connection).Fill(table);
                 return table;

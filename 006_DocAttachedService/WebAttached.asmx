@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WebAttached.asmx.cs" Class="DocAttachedService.WebAttached" %>

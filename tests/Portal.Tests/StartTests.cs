@@ -1,0 +1,69 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+using static Portal.Tests.FormDriver;
+
+namespace Portal.Tests
+{
+    public class StartTests
+    {
+        static readonly Type Program = typeof(frmPortal).Assembly.GetType("Portal.Program");
+
+        [Fact]
+        public void Missing_program_file_is_downloaded_from_the_update_site()
+        {
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Ionic.Zip.dll");
+            File.Delete(file);
+            Brivora.Brivora.Download("Ionic.Zip.dll", "");
+            Assert.Equal(File.ReadAllBytes(Path.Combine(Root, "stubs", "update-site", "Ionic.Zip.dll")), File.ReadAllBytes(file));
+        }
+
+        [Fact]
+        public void Unknown_machine_applies_and_re_applies_but_stays_unapproved()
+        {
+            string pcno = Brivora.Brivora.AddKey(Guid.NewGuid().ToString());
+            Set(Program, "PCNO", pcno);
+            Assert.Equal(0, Call(Program, "CheckUserState"));
+
+            using (UserSubmit form = new UserSubmit(pcno))
+            {
+                Get<TextBox>(form, "txtCompany").Text = "某某报关行";
+                Get<TextBox>(form, "txtuserName").Text = "李四";
+                Get<TextBox>(form, "txtPhone").Text = "13800138000";
+                Assert.Equal(new[] { "本机申请提交成功,请等待服务器端的审批!" }, Click(form, "btn_submit_Click"));
+            }
+            using (UserSubmit form = new UserSubmit(pcno))
+            {
+                Assert.Equal("某某报关行", Get<TextBox>(form, "txtCompany").Text);
+                Assert.Equal("李四", Get<TextBox>(form, "txtuserName").Text);
+                Assert.Equal("13800138000", Get<TextBox>(form, "txtPhone").Text);
+                Assert.Equal("Admin", Get<TextBox>(form, "txtUser").Text);
+                Get<TextBox>(form, "txtPhone").Text = "010-12345678";
+                Assert.Equal(new[] { "再次提交申请信息成功,请等待服务器端的审批!" }, Click(form, "btn_submit_Click"));
+            }
+            DataTable rows = Sql(ServerDb, "select Sate, Phone from UserOfJiQiMa where JiQiMa = '" + pcno + "'");
+            Assert.Equal(1, rows.Rows.Count);
+            Assert.Equal("0|010-12345678", rows.Rows[0][0] + "|" + rows.Rows[0][1]);
+            Assert.Equal(0, Call(Program, "CheckUserState"));
+        }
+
+        [Fact]
+        public void Application_refuses_empty_fields_and_a_bad_phone_and_reset_clears()
+        {
+            string pcno = Brivora.Brivora.AddKey(Guid.NewGuid().ToString());
+            using (UserSubmit form = new UserSubmit(pcno))
+            {
+                Get<TextBox>(form, "txtCompany").Text = "某某报关行";
+                Get<TextBox>(form, "txtuserName").Text = "李四";
+                Assert.Equal(new[] { "以上信息不能为空！" }, Click(form, "btn_submit_Click"));
+                Get<TextBox>(form, "txtPhone").Text = "12345";
+                Assert.Equal(new[] { "座机号格式不正确(格式:01080808099)，请重新输入！" }, Click(form, "btn_submit_Click"));
+                Assert.Empty(Click(form, "btn_c_Click"));
+                Assert.Equal("", Get<TextBox>(form, "txtCompany").Text + Get<TextBox>(form, "txtPhone").Text + Get<TextBox>(form, "txtUser").Text);
+            }
+            Assert.Equal(0, Sql(ServerDb, "select * from UserOfJiQiMa where JiQiMa = '" + pcno + "'").Rows.Count);
+        }
+    }
+}
