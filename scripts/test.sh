@@ -8,7 +8,7 @@ scripts/install.sh || exit 1
 # The native stand-ins first: the TORDALOR projects copy them next to their assemblies.
 make -s -C stubs/native || exit 1
 dotnet build Portal.sln -nologo -v q -clp:ErrorsOnly || exit 1
-trap 'scripts/stand-ins.sh stop' EXIT
+trap '"$root/scripts/stand-ins.sh" stop' EXIT
 scripts/stand-ins.sh start || exit 1
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
