@@ -4,10 +4,7 @@
 set -u
 root=$(cd "$(dirname "$0")/.." && pwd)
 cd "$root"
-scripts/install.sh || exit 1
-# The native stand-ins first: the TORDALOR projects copy them next to their assemblies.
-make -s -C stubs/native || exit 1
-dotnet build Portal.sln -nologo -v q -clp:ErrorsOnly || exit 1
+scripts/build.sh || exit 1
 trap '"$root/scripts/stand-ins.sh" stop' EXIT
 scripts/stand-ins.sh start || exit 1
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
