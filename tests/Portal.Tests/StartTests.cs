@@ -50,7 +50,7 @@ namespace Portal.Tests
         }
 
         [Fact]
-        public void Application_refuses_empty_fields_and_a_bad_phone_and_reset_clears()
+        public void Application_refuses_empty_fields_and_a_bad_phone_and_goes_through_after_reset()
         {
             string pcno = Brivora.Brivora.AddKey(Guid.NewGuid().ToString());
             using (UserSubmit form = new UserSubmit(pcno))
@@ -60,10 +60,17 @@ namespace Portal.Tests
                 Assert.Equal(new[] { "以上信息不能为空！" }, Click(form, "btn_submit_Click"));
                 Get<TextBox>(form, "txtPhone").Text = "12345";
                 Assert.Equal(new[] { "座机号格式不正确(格式:01080808099)，请重新输入！" }, Click(form, "btn_submit_Click"));
+                Assert.Equal(0, Sql(ServerDb, "select * from UserOfJiQiMa where JiQiMa = '" + pcno + "'").Rows.Count);
+
                 Assert.Empty(Click(form, "btn_c_Click"));
-                Assert.Equal("", Get<TextBox>(form, "txtCompany").Text + Get<TextBox>(form, "txtPhone").Text + Get<TextBox>(form, "txtUser").Text);
+                Assert.Equal("", Get<TextBox>(form, "txtCompany").Text + Get<TextBox>(form, "txtuserName").Text + Get<TextBox>(form, "txtPhone").Text);
+                Get<TextBox>(form, "txtCompany").Text = "另一报关行";
+                Get<TextBox>(form, "txtuserName").Text = "王五";
+                Get<TextBox>(form, "txtPhone").Text = "13900139000";
+                Assert.Equal(new[] { "本机申请提交成功,请等待服务器端的审批!" }, Click(form, "btn_submit_Click"));
             }
-            Assert.Equal(0, Sql(ServerDb, "select * from UserOfJiQiMa where JiQiMa = '" + pcno + "'").Rows.Count);
+            DataTable rows = Sql(ServerDb, "select Company, Phone from UserOfJiQiMa where JiQiMa = '" + pcno + "'");
+            Assert.Equal("另一报关行|13900139000", rows.Rows[0][0] + "|" + rows.Rows[0][1]);
         }
     }
 }

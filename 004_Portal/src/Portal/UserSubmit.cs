@@ -25,6 +25,7 @@ namespace Portal
         private TextBox txtCompany;
         private Button btn_submit;
         private Button btn_close;
+        private Button btn_c;
         private TextBox txtUser;
         public UserSubmit()
         {
@@ -58,7 +59,6 @@ namespace Portal
         {
             txtCompany.Text = "";
             txtPhone.Text = "";
-            txtUser.Text = "";
             txtuserName.Text = "";
         }
         //确认
@@ -117,6 +117,7 @@ namespace Portal
             this.txtCompany = new System.Windows.Forms.TextBox();
             this.btn_submit = new System.Windows.Forms.Button();
             this.btn_close = new System.Windows.Forms.Button();
+            this.btn_c = new System.Windows.Forms.Button();
             this.txtUser = new System.Windows.Forms.TextBox();
             this.SuspendLayout();
             // 
@@ -211,6 +212,16 @@ namespace Portal
             this.btn_submit.UseVisualStyleBackColor = true;
             this.btn_submit.Click += new System.EventHandler(this.btn_submit_Click);
             // 
+            // btn_c
+            // 
+            this.btn_c.Location = new System.Drawing.Point(239, 243);
+            this.btn_c.Name = "btn_c";
+            this.btn_c.Size = new System.Drawing.Size(75, 23);
+            this.btn_c.TabIndex = 12;
+            this.btn_c.Text = "重置";
+            this.btn_c.UseVisualStyleBackColor = true;
+            this.btn_c.Click += new System.EventHandler(this.btn_c_Click);
+            // 
             // btn_close
             // 
             this.btn_close.DialogResult = System.Windows.Forms.DialogResult.Cancel;
@@ -238,6 +249,7 @@ namespace Portal
             this.BackColor = System.Drawing.Color.White;
             this.ClientSize = new System.Drawing.Size(600, 387);
             this.Controls.Add(this.btn_close);
+            this.Controls.Add(this.btn_c);
             this.Controls.Add(this.btn_submit);
             this.Controls.Add(this.txtCompany);
             this.Controls.Add(this.txtUser);
