@@ -36,12 +36,10 @@ namespace Maticsoft.DBUtility
             SqliteFunction.RegisterFunction(typeof(GetDateFunction));
         }
 
-        /// <summary>A name of an appSettings or connectionStrings entry is looked up; other text is the connection string itself.</summary>
+        /// <summary>A name of an appSettings entry is looked up; other text is the connection string itself.</summary>
         public DbHelperSQLP(string connectionString)
         {
-            ConnectionStringSettings setting = ConfigurationManager.ConnectionStrings[connectionString];
-            this.connectionString = ConfigurationManager.AppSettings[connectionString]
-                ?? (setting != null ? setting.ConnectionString : connectionString);
+            this.connectionString = ConfigurationManager.AppSettings[connectionString] ?? connectionString;
         }
 
         internal SqliteConnection Open()

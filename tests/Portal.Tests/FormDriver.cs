@@ -15,7 +15,7 @@ using Xunit;
 namespace Portal.Tests
 {
     /// <summary>
-    /// Drives the program's forms as a user would: calls their handlers, answers the message boxes
+    /// Drives the program's forms as a user would: presses their buttons, answers the message boxes
     /// they show, and pumps the UI thread while a worker runs.
     /// </summary>
     static class FormDriver
@@ -70,9 +70,10 @@ namespace Portal.Tests
             }
         }
 
-        public static List<string> Click(object form, string handler)
+        /// <summary>Raises the Click of the form's control in the given field, as a press of it does.</summary>
+        public static List<string> Click(object form, string control)
         {
-            return Answering(() => Call(form, handler, null, EventArgs.Empty));
+            return Answering(() => Call(Get<Control>(form, control), "OnClick", EventArgs.Empty));
         }
 
         public static T Get<T>(object target, string field)
@@ -147,20 +148,29 @@ namespace Portal.Tests
             }
         }
 
-        /// <summary>Runs SQL on a SQLite file, creating it from the shipped schema first when asked.</summary>
-        public static DataTable Sql(string file, string sql, bool fresh = false)
+        /// <summary>Runs SQL on a SQLite file with its parameters given as name/value pairs.</summary>
+        public static DataTable Sql(string file, string sql, params object[] parameters)
         {
-            if (fresh && File.Exists(file))
-                File.Delete(file);
+            using (SqliteConnection connection = new SqliteConnection("Data Source=" + file))
+            using (SqliteCommand command = new SqliteCommand(sql, connection))
+            {
+                for (int i = 0; i < parameters.Length; i += 2)
+                    command.Parameters.Add(new SqliteParameter((string)parameters[i], parameters[i + 1]));
+                DataTable table = new DataTable();
+                new SqliteDataAdapter(command).Fill(table);
+                return table;
+            }
+        }
+
+        /// <summary>Makes the SQLite file anew from the shipped schema.</summary>
+        public static void FreshDb(string file)
+        {
             Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.Delete(file);
             using (SqliteConnection connection = new SqliteConnection("Data Source=" + file))
             {
                 connection.Open();
-                if (fresh)
-                    new SqliteCommand(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql")), connection).ExecuteNonQuery();
-                DataTable table = new DataTable();
-                new SqliteDataAdapter(sql, connection).Fill(table);
-                return table;
+                new SqliteCommand(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql")), connection).ExecuteNonQuery();
             }
         }
 

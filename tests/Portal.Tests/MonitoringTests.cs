@@ -31,7 +31,7 @@ namespace Portal.Tests
             {
                 Get<TextBoxX>(form, "TBInPath").Text = watch;
                 Get<TextBoxX>(form, "txtTime").Text = "1";
-                Assert.Empty(Click(form, "btnStart_Click"));
+                Assert.Empty(Click(form, "btnStart"));
                 Assert.Equal("停止", Get<ButtonX>(form, "btnStart").Text);
                 DataTable rows = Get<DataTable>(form, "dtAttached");
                 PumpUntil(() => Rows(rows).Contains("文档上传完成") && Get<Timer>(form, "timerAttached").Enabled, 60);
@@ -43,7 +43,7 @@ namespace Portal.Tests
                 Assert.True(Get<DataGridViewX>(form, "DGVAttached").Rows.Count >= results.Count);
                 Assert.Equal(60000, Get<Timer>(form, "timerAttached").Interval);
 
-                Assert.Empty(Click(form, "btnStart_Click"));
+                Assert.Empty(Click(form, "btnStart"));
                 Assert.Equal("开始", Get<ButtonX>(form, "btnStart").Text);
                 Assert.False(Get<Timer>(form, "timerAttached").Enabled);
             }
@@ -62,16 +62,16 @@ namespace Portal.Tests
                 TextBoxX path = Get<TextBoxX>(form, "TBInPath");
                 TextBoxX time = Get<TextBoxX>(form, "txtTime");
                 path.Text = "";
-                Assert.Equal(new[] { "监控清单目录不允许为空" }, Click(form, "btnStart_Click"));
+                Assert.Equal(new[] { "监控清单目录不允许为空" }, Click(form, "btnStart"));
                 path.Text = Path.Combine(NewFolder(), "missing");
-                Assert.Equal(new[] { "监控目录不存在" }, Click(form, "btnStart_Click"));
+                Assert.Equal(new[] { "监控目录不存在" }, Click(form, "btnStart"));
                 path.Text = NewFolder();
                 time.Text = "";
-                Assert.Equal(new[] { "监控时间间隔未配置" }, Click(form, "btnStart_Click"));
+                Assert.Equal(new[] { "监控时间间隔未配置" }, Click(form, "btnStart"));
                 time.Text = "0";
-                Assert.Equal(new[] { "监控时间间隔不能配置分钟以下" }, Click(form, "btnStart_Click"));
+                Assert.Equal(new[] { "监控时间间隔不能配置分钟以下" }, Click(form, "btnStart"));
                 time.Text = "abc";
-                Assert.Contains("FormatException", Click(form, "btnStart_Click").Single());
+                Assert.Contains("FormatException", Click(form, "btnStart").Single());
                 Assert.Equal("开始", Get<ButtonX>(form, "btnStart").Text);
             }
         }

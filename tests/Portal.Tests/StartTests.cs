@@ -32,7 +32,7 @@ namespace Portal.Tests
                 Get<TextBox>(form, "txtCompany").Text = "某某报关行";
                 Get<TextBox>(form, "txtuserName").Text = "李四";
                 Get<TextBox>(form, "txtPhone").Text = "13800138000";
-                Assert.Equal(new[] { "本机申请提交成功,请等待服务器端的审批!" }, Click(form, "btn_submit_Click"));
+                Assert.Equal(new[] { "本机申请提交成功,请等待服务器端的审批!" }, Click(form, "btn_submit"));
             }
             using (UserSubmit form = new UserSubmit(pcno))
             {
@@ -41,9 +41,9 @@ namespace Portal.Tests
                 Assert.Equal("13800138000", Get<TextBox>(form, "txtPhone").Text);
                 Assert.Equal("Admin", Get<TextBox>(form, "txtUser").Text);
                 Get<TextBox>(form, "txtPhone").Text = "010-12345678";
-                Assert.Equal(new[] { "再次提交申请信息成功,请等待服务器端的审批!" }, Click(form, "btn_submit_Click"));
+                Assert.Equal(new[] { "再次提交申请信息成功,请等待服务器端的审批!" }, Click(form, "btn_submit"));
             }
-            DataTable rows = Sql(ServerDb, "select Sate, Phone from UserOfJiQiMa where JiQiMa = '" + pcno + "'");
+            DataTable rows = Sql(ServerDb, "select Sate, Phone from UserOfJiQiMa where JiQiMa = @p", "@p", pcno);
             Assert.Equal(1, rows.Rows.Count);
             Assert.Equal("0|010-12345678", rows.Rows[0][0] + "|" + rows.Rows[0][1]);
             Assert.Equal(0, Call(Program, "CheckUserState"));
@@ -57,19 +57,19 @@ namespace Portal.Tests
             {
                 Get<TextBox>(form, "txtCompany").Text = "某某报关行";
                 Get<TextBox>(form, "txtuserName").Text = "李四";
-                Assert.Equal(new[] { "以上信息不能为空！" }, Click(form, "btn_submit_Click"));
+                Assert.Equal(new[] { "以上信息不能为空！" }, Click(form, "btn_submit"));
                 Get<TextBox>(form, "txtPhone").Text = "12345";
-                Assert.Equal(new[] { "座机号格式不正确(格式:01080808099)，请重新输入！" }, Click(form, "btn_submit_Click"));
-                Assert.Equal(0, Sql(ServerDb, "select * from UserOfJiQiMa where JiQiMa = '" + pcno + "'").Rows.Count);
+                Assert.Equal(new[] { "座机号格式不正确(格式:01080808099)，请重新输入！" }, Click(form, "btn_submit"));
+                Assert.Equal(0, Sql(ServerDb, "select * from UserOfJiQiMa where JiQiMa = @p", "@p", pcno).Rows.Count);
 
-                Assert.Empty(Click(form, "btn_c_Click"));
+                Assert.Empty(Click(form, "btn_c"));
                 Assert.Equal("", Get<TextBox>(form, "txtCompany").Text + Get<TextBox>(form, "txtuserName").Text + Get<TextBox>(form, "txtPhone").Text);
                 Get<TextBox>(form, "txtCompany").Text = "另一报关行";
                 Get<TextBox>(form, "txtuserName").Text = "王五";
                 Get<TextBox>(form, "txtPhone").Text = "13900139000";
-                Assert.Equal(new[] { "本机申请提交成功,请等待服务器端的审批!" }, Click(form, "btn_submit_Click"));
+                Assert.Equal(new[] { "本机申请提交成功,请等待服务器端的审批!" }, Click(form, "btn_submit"));
             }
-            DataTable rows = Sql(ServerDb, "select Company, Phone from UserOfJiQiMa where JiQiMa = '" + pcno + "'");
+            DataTable rows = Sql(ServerDb, "select Company, Phone from UserOfJiQiMa where JiQiMa = @p", "@p", pcno);
             Assert.Equal("另一报关行|13900139000", rows.Rows[0][0] + "|" + rows.Rows[0][1]);
         }
     }

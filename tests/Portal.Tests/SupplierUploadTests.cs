@@ -20,7 +20,7 @@ namespace Portal.Tests
         [Fact]
         public void Send_syncs_local_rows_and_uploads_valid_pdfs()
         {
-            Sql(LocalDb, "select 1", fresh: true);
+            FreshDb(LocalDb);
             string entry = NewEntryId();
             new DocAttachedBLL().Add(new List<DocAttached>
             {
@@ -42,7 +42,7 @@ namespace Portal.Tests
             using (frmPortal form = ShowPortal())
             {
                 Get<TextBoxX>(form, "TBInPath").Text = watch;
-                Assert.Empty(Click(form, "btnSend_Click"));
+                Assert.Empty(Click(form, "btnSend"));
                 List<string> rows = Rows(Get<System.Data.DataTable>(form, "dtAttached"));
                 Assert.Contains(entry + "-N0.pdf 提交成功。", rows);
                 Assert.Contains(entry + ".pdf 提交成功。", rows);
@@ -50,7 +50,7 @@ namespace Portal.Tests
                 Assert.Equal("文档上传完成", rows.Last());
             }
             Assert.Equal(new[] { "1", "1" }, Sql(LocalDb, "select State from Attached").Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()));
-            Assert.Equal(2L, Sql(ServerDb, "select count(*) from Attached where PreEntryId = '" + entry + "' and State = '0'").Rows[0][0]);
+            Assert.Equal(2L, Sql(ServerDb, "select count(*) from Attached where PreEntryId = @p and State = '0'", "@p", entry).Rows[0][0]);
             Assert.False(File.Exists(named) || File.Exists(plain));
             Assert.True(File.Exists(badName) && File.Exists(empty));
             string received = Path.Combine(Root, "run", "received", entry);
@@ -60,7 +60,7 @@ namespace Portal.Tests
         [Fact]
         public void Send_refuses_a_missing_folder_and_reports_an_unreachable_api()
         {
-            Sql(LocalDb, "select 1", fresh: true);
+            FreshDb(LocalDb);
             string watch = NewFolder();
             string office = Path.Combine(watch, "供应商上传", "1234");
             Directory.CreateDirectory(office);
@@ -70,13 +70,13 @@ namespace Portal.Tests
             {
                 TextBoxX path = Get<TextBoxX>(form, "TBInPath");
                 path.Text = "";
-                Assert.Equal(new[] { "监控清单目录不允许为空" }, Click(form, "btnSend_Click"));
+                Assert.Equal(new[] { "监控清单目录不允许为空" }, Click(form, "btnSend"));
                 path.Text = Path.Combine(watch, "missing");
-                Assert.Equal(new[] { "监控目录不存在" }, Click(form, "btnSend_Click"));
+                Assert.Equal(new[] { "监控目录不存在" }, Click(form, "btnSend"));
 
                 path.Text = watch;
                 Set(form, "_url", "http://127.0.0.1:1/api/AttachedUpload");
-                Assert.Empty(Click(form, "btnSend_Click"));
+                Assert.Empty(Click(form, "btnSend"));
                 Assert.Equal(new[] { "准备检测", "文档上传异常【API未开通】", "文档上传完成" }, Rows(Get<System.Data.DataTable>(form, "dtAttached")));
             }
             Assert.True(File.Exists(file));

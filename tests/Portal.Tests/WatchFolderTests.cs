@@ -15,7 +15,7 @@ namespace Portal.Tests
             using (frmPortal form = ShowPortal())
             {
                 Get<TextBoxX>(form, "TBInPath").Text = folder;
-                Assert.Equal(new[] { "保存成功" }, Click(form, "btnSave_Click"));
+                Assert.Equal(new[] { "保存成功" }, Click(form, "btnSave"));
             }
             using (frmPortal form = ShowPortal())
             {
@@ -31,7 +31,7 @@ namespace Portal.Tests
             using (frmPortal form = ShowPortal())
             {
                 Get<TextBoxX>(form, "TBInPath").Text = "  ";
-                Assert.Equal(new[] { "监控清单目录不允许为空" }, Click(form, "btnSave_Click"));
+                Assert.Equal(new[] { "监控清单目录不允许为空" }, Click(form, "btnSave"));
             }
             Assert.False(File.Exists(saved));
         }

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Configuration;
 using System.Data;
 using System.Diagnostics;
-using System.Threading;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using System.Xml.Serialization;
@@ -18,47 +17,16 @@ namespace Portal.DocAttachedService
     [WebServiceBinding(Name = "WebAttachedSoap", Namespace = "http://tempuri.org/")]
     public class WebAttached : SoapHttpClientProtocol
     {
-        private SendOrPostCallback checkToPCNOOperationCompleted;
-        private SendOrPostCallback ADDPCNOOperationCompleted;
-        private SendOrPostCallback UpdatePCNOOperationCompleted;
-        private SendOrPostCallback AddOperationCompleted;
-
         public WebAttached()
         {
             this.Url = ConfigurationManager.AppSettings["WebAttachedUrl"];
         }
-
-        public event checkToPCNOCompletedEventHandler checkToPCNOCompleted;
-        public event ADDPCNOCompletedEventHandler ADDPCNOCompleted;
-        public event UpdatePCNOCompletedEventHandler UpdatePCNOCompleted;
-        public event AddCompletedEventHandler AddCompleted;
 
         [SoapDocumentMethod("http://tempuri.org/checkToPCNO", RequestNamespace = "http://tempuri.org/", ResponseNamespace = "http://tempuri.org/", Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
         public DataTable checkToPCNO(string PCNO, int flag, string user, string key)
         {
             object[] results = this.Invoke("checkToPCNO", new object[] { PCNO, flag, user, key });
             return (DataTable)results[0];
-        }
-
-        public void checkToPCNOAsync(string PCNO, int flag, string user, string key)
-        {
-            this.checkToPCNOAsync(PCNO, flag, user, key, null);
-        }
-
-        public void checkToPCNOAsync(string PCNO, int flag, string user, string key, object userState)
-        {
-            if (this.checkToPCNOOperationCompleted == null)
-                this.checkToPCNOOperationCompleted = new SendOrPostCallback(this.OncheckToPCNOOperationCompleted);
-            this.InvokeAsync("checkToPCNO", new object[] { PCNO, flag, user, key }, this.checkToPCNOOperationCompleted, userState);
-        }
-
-        private void OncheckToPCNOOperationCompleted(object arg)
-        {
-            if (this.checkToPCNOCompleted != null)
-            {
-                InvokeCompletedEventArgs invokeArgs = (InvokeCompletedEventArgs)arg;
-                this.checkToPCNOCompleted(this, new checkToPCNOCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
-            }
         }
 
         [SoapDocumentMethod("http://tempuri.org/ADDPCNO", RequestNamespace = "http://tempuri.org/", ResponseNamespace = "http://tempuri.org/", Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
@@ -68,27 +36,6 @@ namespace Portal.DocAttachedService
             return (int)results[0];
         }
 
-        public void ADDPCNOAsync(string PCNO, string txtCompany, string txtPhone, string txtUser, string txtuserName, string user, string key)
-        {
-            this.ADDPCNOAsync(PCNO, txtCompany, txtPhone, txtUser, txtuserName, user, key, null);
-        }
-
-        public void ADDPCNOAsync(string PCNO, string txtCompany, string txtPhone, string txtUser, string txtuserName, string user, string key, object userState)
-        {
-            if (this.ADDPCNOOperationCompleted == null)
-                this.ADDPCNOOperationCompleted = new SendOrPostCallback(this.OnADDPCNOOperationCompleted);
-            this.InvokeAsync("ADDPCNO", new object[] { PCNO, txtCompany, txtPhone, txtUser, txtuserName, user, key }, this.ADDPCNOOperationCompleted, userState);
-        }
-
-        private void OnADDPCNOOperationCompleted(object arg)
-        {
-            if (this.ADDPCNOCompleted != null)
-            {
-                InvokeCompletedEventArgs invokeArgs = (InvokeCompletedEventArgs)arg;
-                this.ADDPCNOCompleted(this, new ADDPCNOCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
-            }
-        }
-
         [SoapDocumentMethod("http://tempuri.org/UpdatePCNO", RequestNamespace = "http://tempuri.org/", ResponseNamespace = "http://tempuri.org/", Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
         public int UpdatePCNO(string PCNO, string txtCompany, string txtPhone, string txtUser, string txtuserName, string user, string key)
         {
@@ -96,58 +43,11 @@ namespace Portal.DocAttachedService
             return (int)results[0];
         }
 
-        public void UpdatePCNOAsync(string PCNO, string txtCompany, string txtPhone, string txtUser, string txtuserName, string user, string key)
-        {
-            this.UpdatePCNOAsync(PCNO, txtCompany, txtPhone, txtUser, txtuserName, user, key, null);
-        }
-
-        public void UpdatePCNOAsync(string PCNO, string txtCompany, string txtPhone, string txtUser, string txtuserName, string user, string key, object userState)
-        {
-            if (this.UpdatePCNOOperationCompleted == null)
-                this.UpdatePCNOOperationCompleted = new SendOrPostCallback(this.OnUpdatePCNOOperationCompleted);
-            this.InvokeAsync("UpdatePCNO", new object[] { PCNO, txtCompany, txtPhone, txtUser, txtuserName, user, key }, this.UpdatePCNOOperationCompleted, userState);
-        }
-
-        private void OnUpdatePCNOOperationCompleted(object arg)
-        {
-            if (this.UpdatePCNOCompleted != null)
-            {
-                InvokeCompletedEventArgs invokeArgs = (InvokeCompletedEventArgs)arg;
-                this.UpdatePCNOCompleted(this, new UpdatePCNOCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
-            }
-        }
-
         [SoapDocumentMethod("http://tempuri.org/Add", RequestNamespace = "http://tempuri.org/", ResponseNamespace = "http://tempuri.org/", Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
         public int Add(ServiceDocAttached[] list)
         {
             object[] results = this.Invoke("Add", new object[] { list });
             return (int)results[0];
-        }
-
-        public void AddAsync(ServiceDocAttached[] list)
-        {
-            this.AddAsync(list, null);
-        }
-
-        public void AddAsync(ServiceDocAttached[] list, object userState)
-        {
-            if (this.AddOperationCompleted == null)
-                this.AddOperationCompleted = new SendOrPostCallback(this.OnAddOperationCompleted);
-            this.InvokeAsync("Add", new object[] { list }, this.AddOperationCompleted, userState);
-        }
-
-        private void OnAddOperationCompleted(object arg)
-        {
-            if (this.AddCompleted != null)
-            {
-                InvokeCompletedEventArgs invokeArgs = (InvokeCompletedEventArgs)arg;
-                this.AddCompleted(this, new AddCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
-            }
-        }
-
-        public new void CancelAsync(object userState)
-        {
-            base.CancelAsync(userState);
         }
     }
 
