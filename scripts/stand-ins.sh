@@ -37,8 +37,10 @@ start() {
     echo $! > "$run/update-site.pid"
     python3 "$root/stubs/webapi/server.py" 8703 "$run/received" > "$run/webapi.log" 2>&1 &
     echo $! > "$run/webapi.pid"
-    # The service's key check uses BaseBrivora, whose static controls need a display: run it in Xvfb.
-    (MONO_IOMAP=all xvfb-run -a sh -c 'echo $$ > "$0"; exec mono "$1/stubs/WebHost/bin/Debug/WebHost.exe" 8702 /DocAttachedService "$1/006_DocAttachedService"' \
+    # The service's key check uses BaseBrivora, whose static controls need a display: $DISPLAY, else Xvfb.
+    x="xvfb-run -a"
+    [ -n "${DISPLAY:-}" ] && x=
+    (MONO_IOMAP=all $x sh -c 'echo $$ > "$0"; exec mono "$1/stubs/WebHost/bin/Debug/WebHost.exe" 8702 /DocAttachedService "$1/006_DocAttachedService"' \
         "$run/webhost.pid" "$root" > "$run/webhost.log" 2>&1 &)
     wait_port 8701 /UpdateList.xml && wait_port 8703 / && wait_port 8702 "/DocAttachedService/WebAttached.asmx?WSDL"
 }
