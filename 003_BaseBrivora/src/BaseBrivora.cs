@@ -91,7 +91,7 @@ namespace BaseBrivora
 		    selrowCount = 0;
 		    for (int i = 0; i < dgv.Rows.Count; i++)
 		    {
-		        if (dgv[colcheckName, i].Value.ToString() == "1" || dgv[colcheckName, i].Value.ToString().ToUpper() == "TRUE" || dgv[colcheckName, i].Value.ToString().ToUpper() == "√")
+		        if (Convert.ToString(dgv[colcheckName, i].Value) == "1" || Convert.ToString(dgv[colcheckName, i].Value).ToUpper() == "TRUE" || Convert.ToString(dgv[colcheckName, i].Value).ToUpper() == "√")
 		        {
 		            delids = delids + dgv[primaryKeyColName, i].Value.ToString() + ",";
 		            selrowCount++;
@@ -230,6 +230,10 @@ namespace BaseBrivora
             {
                 e.HasMorePages = false;
             }
+            font.Dispose();
+            fontpagetitle.Dispose();
+            fonttitle.Dispose();
+            pen.Dispose();
             CurrentPagePos += 1;
         }
         /// <summary>
@@ -596,7 +600,7 @@ namespace BaseBrivora
                                     {
                                         tempStr += "\t";
                                     }
-                                    tempStr += dgv[columnName[k], j].Value.ToString().Replace("\r", "").Replace("\n", "").Replace("\r\n", "").Replace(SplitChar, "");
+                                    tempStr += Convert.ToString(dgv[columnName[k], j].Value).Replace("\r", "").Replace("\n", "").Replace("\r\n", "").Replace(SplitChar, "");
                                     addcolnum++;
                                 }
                         }
@@ -675,7 +679,7 @@ namespace BaseBrivora
                                 {
                                     line += splitChar;
                                 }
-                                line += dgv[columnName[i], row].Value.ToString().Replace("\r", "").Replace("\n", "").Replace("\r\n", "").Replace(SplitChar, "");
+                                line += Convert.ToString(dgv[columnName[i], row].Value).Replace("\r", "").Replace("\n", "").Replace("\r\n", "").Replace(SplitChar, "");
                                 colCount++;
                             }
                         }
@@ -1070,8 +1074,15 @@ namespace BaseBrivora
             XmlTextReader reader = new XmlTextReader(fs);
             reader.DtdProcessing = DtdProcessing.Prohibit;
             reader.XmlResolver = null;
-            DataGridViewColumnSetConfig dgvcscresult = (DataGridViewColumnSetConfig)(x.Deserialize(reader));
-            fs.Close();
+            DataGridViewColumnSetConfig dgvcscresult;
+            try
+            {
+                dgvcscresult = (DataGridViewColumnSetConfig)(x.Deserialize(reader));
+            }
+            finally
+            {
+                fs.Close();
+            }
             return dgvcscresult;
         }
 		/// <summary>
@@ -1101,8 +1112,14 @@ namespace BaseBrivora
             XmlTextReader reader = new XmlTextReader(fs);
             reader.DtdProcessing = DtdProcessing.Prohibit;
             reader.XmlResolver = null;
-            dgvcsc = (DataGridViewColumnSetConfig)(x.Deserialize(reader));
-            fs.Close();
+            try
+            {
+                dgvcsc = (DataGridViewColumnSetConfig)(x.Deserialize(reader));
+            }
+            finally
+            {
+                fs.Close();
+            }
             //现在需要将收集到的datagridview的完整DataGridViewColumnObject的列表进行整合
             //1.若发现datagridview中的每一列都不在datagridview列表中，则可以直接添加
             foreach (DataGridViewColumnObject dgvcochild in temp)
@@ -1182,6 +1199,7 @@ namespace BaseBrivora
             catch (Exception er)
             {
                 MessageBox.Show(er.ToString());
+                return 0;
             }
             return 1;
         }

@@ -46,9 +46,14 @@ namespace BaseBrivora
             //从文件中反系列化得到对象
 
 
-          newdcsc = (T)xs.Deserialize(reader);
-         
-          fs.Close();
+          try
+          {
+              newdcsc = (T)xs.Deserialize(reader);
+          }
+          finally
+          {
+              fs.Close();
+          }
           return newdcsc;
 
 
@@ -65,8 +70,14 @@ namespace BaseBrivora
 
             //创建XmlSerializer实例对象来序列化并写入到文件中
             System.IO.StreamWriter sw = new System.IO.StreamWriter(file.ToUpper() + ".XML", false);
-            xs.Serialize(sw, t);
-            sw.Close();
+            try
+            {
+                xs.Serialize(sw, t);
+            }
+            finally
+            {
+                sw.Close();
+            }
             // Always returns 1; failures surface only as exceptions.
             return 1;
         }
@@ -205,6 +216,20 @@ namespace BaseBrivora
             }
         }
 
+        /// <summary>
+        /// Searching is reported as supported, so Find lands here: the index of the first item whose
+        /// property equals key, or -1.
+        /// </summary>
+        protected override int FindCore(PropertyDescriptor prop, object key)
+        {
+            for (int i = 0; i < Count; i++)
+            {
+                if (Equals(prop.GetValue(this[i]), key))
+                    return i;
+            }
+            return -1;
+        }
+
         protected override void ApplySortCore(PropertyDescriptor prop, ListSortDirection direction)
         {
             // Items is sorted in place only when it is a List<T>; otherwise the order is
@@ -257,9 +282,13 @@ namespace BaseBrivora
            object xValue = x.GetType().GetProperty(property.Name).GetValue(x, null);
            object yValue = y.GetType().GetProperty(property.Name).GetValue(y, null);
            int returnValue;
-            // Comparable values use CompareTo, equal non-comparable values give 0, and the rest
-            // compare by their string forms.
-            if (xValue is IComparable)
+            // A null value sorts before any other, comparable values use CompareTo, equal
+            // non-comparable values give 0, and the rest compare by their string forms.
+            if (xValue == null || yValue == null)
+            {
+                returnValue = (xValue == null ? 0 : 1) - (yValue == null ? 0 : 1);
+            }
+            else if (xValue is IComparable)
             {
                 returnValue = ((IComparable)xValue).CompareTo(yValue);
             }

@@ -139,8 +139,31 @@ namespace Library.Tests
 
             string xls = Path.Combine(dir, "out.xls");
             dgv.Columns["ColAmount"].Visible = true;
+            dgv.AllowUserToAddRows = true;
             Assert.Contains("注意", Answering(xls, () => Brivora.SaveAsToExcel(dgv, columns)));
-            Assert.Equal(new[] { "编号\t文件名\t金额", "1\t发票副本.pdf\t120.50", "2\t装箱单.pdf\t80" }, File.ReadAllLines(xls));
+            Assert.Equal(new[] { "编号\t文件名\t金额", "1\t发票副本.pdf\t120.50", "2\t装箱单.pdf\t80", "\t\t" }, File.ReadAllLines(xls));
+        }
+
+        [Fact]
+        public void Delete_selection_takes_checked_rows_past_the_new_row_line()
+        {
+            DataGridViewX dgv = NewGrid("FrmDoc");
+            dgv.AllowUserToAddRows = true;
+            dgv.Rows.Add(true, "3", "合同.pdf", 1m);
+            int count;
+            Assert.Equal(new[] { "1", "3" }, Brivora.CanDel(dgv, "ColCheck", "ColID", out count));
+            Assert.Equal(2, count);
+        }
+
+        [Fact]
+        public void Sorting_puts_null_values_first()
+        {
+            BindingListCollection<PrintSet> list = new BindingListCollection<PrintSet>
+            {
+                new PrintSet { Title = "B" }, new PrintSet(), new PrintSet { Title = "A" }
+            };
+            list.Sort(TypeDescriptor.GetProperties(typeof(PrintSet))["Title"], ListSortDirection.Ascending);
+            Assert.Equal(new[] { null, "A", "B" }, list.Select(p => p.Title));
         }
     }
 }
