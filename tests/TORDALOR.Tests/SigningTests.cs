@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Text;
 using TORDALOR;
 using Xunit;
 
@@ -22,6 +23,7 @@ namespace TORDALOR.Tests
         public void Signing_a_pdf_gives_its_sha1_digest_and_a_signed_copy()
         {
             string pdf = Pdf("报关单 0001");
+            File.AppendAllText(pdf, "%\u00e2\u00e3\u00cf\u00d3\n", Encoding.GetEncoding(28591));   // binary marker, not UTF-8
             ISPSCOM com = new SPSCOM();
             com.InitCard();
             try
@@ -34,12 +36,32 @@ namespace TORDALOR.Tests
                 Assert.Equal("签章成功", com.GetSignedWithinDigest());
                 Assert.Equal(source, com.GetSignedPdfBytes().Take(source.Length));
                 Assert.Contains(com.GetSignData_Cert(digest), com.GetSignedPdfString());
+                Assert.Equal(com.GetSignedPdfBytes(), Encoding.GetEncoding(28591).GetBytes(com.GetSignedPdfString()));
                 Assert.True(File.Exists(pdf.Insert(pdf.LastIndexOf('.'), "signed")));
             }
             finally
             {
                 com.CloseCard();
             }
+        }
+
+        [Fact]
+        public void Pem_encoding_fits_short_input()
+        {
+            string pem;
+            Assert.True(SPProxy.EncodePEM("a", out pem), pem);
+            Assert.Equal("YQ==", pem);
+            Assert.True(SPProxy.EncodePEM("abcd", out pem), pem);
+            Assert.Equal("YWJjZA==", pem);
+        }
+
+        [Fact]
+        public void Login_keeps_the_ticket_out_of_any_log_file()
+        {
+            string log = Path.Combine(System.Windows.Forms.Application.StartupPath, "cs_iDocLogs1.txt");
+            File.Delete(log);
+            new IDocService.IDocService().Login(new Hashtable { { "ticketUrl", "https://sso.invalid/?ticket=secret" } });
+            Assert.False(File.Exists(log), "the single sign-on ticket was written to " + log);
         }
 
         [Fact]

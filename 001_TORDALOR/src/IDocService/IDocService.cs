@@ -12,7 +12,7 @@ namespace IDocService
 {
  public class IDocService
 {
-    private static bool   openLog = true;
+    private static bool   openLog = false;
 
  /// <summary>
  /// This is evaluated once, when the type is first used, and points at the executable's folder. It

@@ -200,9 +200,10 @@ namespace TORDALOR
                 }
                 ErrMsg = String.Empty;
 
-                // Base64 grows data by 4/3, and the buffer allows 3/2. 300 input bytes get a
-                // 450-byte buffer for 400 Base64 characters.
-                uint OutputDataLen = (uint)(InputData.Length + InputData.Length / 2);
+                // Base64 grows data by 4/3, and the buffer allows 3/2 plus 4 for the last group's
+                // padding. 300 input bytes get a 454-byte buffer for 400 Base64 characters, and 1
+                // byte gets 5 for its 4.
+                uint OutputDataLen = (uint)(InputData.Length + InputData.Length / 2 + 4);
 
                 byte[] OutputData = new byte[OutputDataLen];
 
@@ -783,22 +784,28 @@ namespace TORDALOR
         {
             string ErrorMessage = "";
             Sign = null;
-            // CloseKey runs even when InitKey fails. If environment setup failed, the mutex is
-            // held and must be released. If the wait timed out, the failed release is absorbed
-            // inside CloseKey.
-            if (SPProxy.InitKey() != 0)
+            // CloseKey runs on every path, also when InitKey fails or anything throws. If
+            // environment setup failed or the wait found the mutex abandoned, the mutex is held
+            // and must be released. If the wait timed out, the failed release is absorbed inside
+            // CloseKey.
+            try
+            {
+                if (SPProxy.InitKey() != 0)
+                {
+                    return 1;
+                }
+
+                int k = SPProxy.SignDataNoHashNoPEM(Data, out Sign);
+                if (k != 0)
+                {
+                    SPProxy.GetErrMsg(k, out ErrorMessage);
+                }
+                return k;
+            }
+            finally
             {
                 SPProxy.CloseKey();
-                return 1;
             }
-
-            int k = SPProxy.SignDataNoHashNoPEM(Data, out Sign);
-            if (k != 0)
-            {
-                SPProxy.GetErrMsg(k, out ErrorMessage);
-            }
-            SPProxy.CloseKey();
-            return k;
         }
 
         /// <summary>

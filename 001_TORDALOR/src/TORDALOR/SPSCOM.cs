@@ -231,7 +231,8 @@ namespace TORDALOR
             {
                 using (FileStream fs = new FileStream(m_strFilePathSigned, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
-                    using (StreamReader sr = new StreamReader(fs))
+                    //ISO-8859-1每个字节对应一个字符，二进制内容不丢失
+                    using (StreamReader sr = new StreamReader(fs, Encoding.GetEncoding(28591)))
                     {
                         return sr.ReadToEnd();
                     }
