@@ -58,21 +58,29 @@ namespace DAL
                // ContentLength must be the UTF-8 byte count, not the string length. For example,
                // one Chinese character counts as 3 bytes.
                webRequest.ContentLength = bytes.Length;
-               Stream reqstream = webRequest.GetRequestStream();
-               reqstream.Write(bytes, 0, bytes.Length);
-               reqstream.Close();
-               WebResponse webResponse = webRequest.GetResponse();
-               Console.WriteLine(((HttpWebResponse)webResponse).StatusDescription);
-               reqstream = webResponse.GetResponseStream();
-               StreamReader sr = new StreamReader(reqstream);
-               string responseText = sr.ReadToEnd();
-               webResponse.Close();//释放连接，否则同一地址的后续请求会一直等待空闲连接
-               return responseText;
+               // Every stream and the response are closed on all paths; an open one holds its
+               // connection, and later requests to the same address wait for a free one.
+               using (Stream reqstream = webRequest.GetRequestStream())
+               {
+                   reqstream.Write(bytes, 0, bytes.Length);
+               }
+               using (WebResponse webResponse = webRequest.GetResponse())
+               using (StreamReader sr = new StreamReader(webResponse.GetResponseStream()))
+               {
+                   Console.WriteLine(((HttpWebResponse)webResponse).StatusDescription);
+                   string responseText = sr.ReadToEnd();
+                   return responseText;
+               }
            }
-           catch (Exception)
+           catch (Exception ex)
            {
                // Any failure gives null, including a non-success HTTP status, which GetResponse
-               // raises as a WebException.
+               // raises as a WebException; the error response it carries is closed as well.
+               WebException webEx = ex as WebException;
+               if (webEx != null && webEx.Response != null)
+               {
+                   webEx.Response.Close();
+               }
                return null;
            }
        }
