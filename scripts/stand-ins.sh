@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Starts (start) or stops (stop) the stand-ins Portal.exe talks to, all on 127.0.0.1:
-#   8701 update site (stubs/update-site, python3 -m http.server)
+#   8701 update site (stubs/update-site and the built Iyond.Utility.dll, served from run/update-site
+#        by python3 -m http.server)
 #   8702 WebAttached web service (006_DocAttachedService in the IIS stand-in stubs/WebHost)
 #   8703 JSON web API and attachment upload (stubs/webapi/server.py, files kept in run/received)
 # and creates the database files from 005_DAL/schema.sql when they are missing.
@@ -33,7 +34,9 @@ start() {
     for db in "$root/006_DocAttachedService/App_Data/Server.db" "$root/004_Portal/bin/Debug/Data/Local.db"; do
         [ -e "$db" ] || sqlite3 "$db" < "$root/005_DAL/schema.sql"
     done
-    python3 -m http.server 8701 --bind 127.0.0.1 --directory "$root/stubs/update-site" > "$run/update-site.log" 2>&1 &
+    rm -rf "$run/update-site" && cp -r "$root/stubs/update-site" "$run/update-site"
+    cp "$root/stubs/Iyond.Utility/bin/Debug/Iyond.Utility.dll" "$run/update-site/" || return 1
+    python3 -m http.server 8701 --bind 127.0.0.1 --directory "$run/update-site" > "$run/update-site.log" 2>&1 &
     echo $! > "$run/update-site.pid"
     python3 "$root/stubs/webapi/server.py" 8703 "$run/received" > "$run/webapi.log" 2>&1 &
     echo $! > "$run/webapi.pid"

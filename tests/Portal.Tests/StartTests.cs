@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using Xunit;
@@ -18,6 +19,34 @@ namespace Portal.Tests
             File.Delete(file);
             Brivora.Brivora.Download("Ionic.Zip.dll", "");
             Assert.Equal(File.ReadAllBytes(Path.Combine(Root, "stubs", "update-site", "Ionic.Zip.dll")), File.ReadAllBytes(file));
+        }
+
+        [Fact]
+        public void Start_without_the_updater_library_downloads_it_and_goes_on()
+        {
+            string dir = NewFolder();
+            foreach (string file in Directory.GetFiles(Path.Combine(Root, "004_Portal", "bin", "Debug")))
+                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            File.Delete(Path.Combine(dir, "Iyond.Utility.dll"));
+            File.Delete(Path.Combine(dir, "FullPcMsg.xml"));
+            using (Process portal = Process.Start(new ProcessStartInfo("mono", "Portal.exe") { WorkingDirectory = dir, UseShellExecute = false }))
+            {
+                try
+                {
+                    // The machine check writes FullPcMsg.xml once the update has gone through.
+                    DateTime end = DateTime.Now.AddSeconds(60);
+                    while (!File.Exists(Path.Combine(dir, "FullPcMsg.xml")) && !portal.HasExited && DateTime.Now < end)
+                        System.Threading.Thread.Sleep(100);
+                    Assert.False(portal.HasExited, "Portal.exe ended at start");
+                    Assert.True(File.Exists(Path.Combine(dir, "FullPcMsg.xml")), "no machine check");
+                }
+                finally
+                {
+                    if (!portal.HasExited)
+                        portal.Kill();
+                }
+            }
+            Assert.Equal(File.ReadAllBytes(Path.Combine(Root, "stubs", "Iyond.Utility", "bin", "Debug", "Iyond.Utility.dll")), File.ReadAllBytes(Path.Combine(dir, "Iyond.Utility.dll")));
         }
 
         [Fact]

@@ -58,6 +58,19 @@ namespace Portal.Tests
         }
 
         [Fact]
+        public void Multipart_client_sends_a_file_the_upload_endpoint_can_read()
+        {
+            string name = NewEntryId() + ".pdf";
+            byte[] bytes = System.Text.Encoding.ASCII.GetBytes("%PDF-1.4 " + name);
+            HttpRequestClientEx client = new HttpRequestClientEx();
+            client.SetFieldValue("file1", name, "application/pdf", bytes);
+            string reply;
+            Assert.True(client.UploadEx("http://127.0.0.1:8703/api/AttachedUpload", out reply, "FileName", name), reply);
+            Assert.Equal("{\"result\": \"ok\"}", reply);
+            Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(Root, "run", "received", name)));
+        }
+
+        [Fact]
         public void Send_refuses_a_missing_folder_and_reports_an_unreachable_api()
         {
             FreshDb(LocalDb);

@@ -101,10 +101,13 @@ namespace Portal
                     return false;
                 }
                 Stream stream = webEx.Response.GetResponseStream();
-                buffer = new byte[999999];
-                int read = stream.Read(buffer, 0, buffer.Length);
-                // read is the count actually filled, so only those bytes are decoded.
-                responseText = System.Text.Encoding.UTF8.GetString(buffer, 0, read);
+                // The whole error body is read, however many chunks it comes in, and the response
+                // is closed so that it frees its connection.
+                using (StreamReader reader = new StreamReader(stream, System.Text.Encoding.UTF8))
+                {
+                    responseText = reader.ReadToEnd();
+                }
+                webEx.Response.Close();
                 return false;
             }
         }
@@ -118,12 +121,13 @@ namespace Portal
         {
             bytesArray = new ArrayList();  //开始一个新的数组
             string h = "\r\n";
-            string split = "--" + boundary + "\r\n" + "Content-Disposition: form-data; name=\"{0}\";filename=\"{1}\"" + "\r\n" + "Content-Type: {2} ";
+            string split = "--" + boundary + "\r\n" + "Content-Disposition: form-data; name=\"{0}\";filename=\"{1}\"" + "\r\n" + "Content-Type: {2}" + "\r\n\r\n";
             string c = string.Format(split, fieldName, filename, contentType);
             byte[] b = encoding.GetBytes(c);
             byte[] h1 = encoding.GetBytes(h);
 
-            // Layout is part header, then file bytes, then CRLF before the closing marker.
+            // Layout is part header ending in a blank line, then file bytes, then CRLF before the
+            // closing marker.
             byte[] hh = new byte[b.Length + fileBytes.Length + h1.Length];
 
             b.CopyTo(hh, 0);

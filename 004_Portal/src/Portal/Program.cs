@@ -24,7 +24,6 @@ namespace Portal
             PleaseWatting empls = new PleaseWatting();
             empls.Show();
             empls.Refresh();
-            Iyond.Utility.AutoUpdater a = new Iyond.Utility.AutoUpdater();
             try
             {
                 //如果不存在所需文件 则下载
@@ -44,7 +43,8 @@ namespace Portal
                 {
                     Brivora.Brivora.Download("Http_PHOST.config", "");
                 }
-                a.Update();
+                //更新组件在委托中才加载，Main编译时不需要Iyond.Utility.dll，缺少时上面先行下载
+                new Action(() => new Iyond.Utility.AutoUpdater().Update())();
                 empls.Close();
             }
             catch (WebException webEx)

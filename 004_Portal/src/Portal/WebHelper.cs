@@ -45,18 +45,16 @@ namespace Portal
             }
             else
             {
-                int num2 = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9076));
+                int num2 = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9076), num);
                 if (num2 < 0)
                 {
                     result = null;
                 }
                 else
                 {
-                    // The end marker is searched from the start of the page, not from num. If it
-                    // comes before the start marker, the length is negative and Substring throws.
-                    // The public callers catch that and return false. Example: num=100 and
-                    // num2=400 give Substring(100, 307), which runs through the 7 characters that
-                    // begin at num2.
+                    // The end marker is searched from num, so one earlier in the page is passed
+                    // over. Example: num=100 and num2=400 give Substring(100, 307), which runs
+                    // through the 7 characters that begin at num2.
                     string text = content.Substring(num, num2 + 7 - num);
                     result = text;
                 }
@@ -75,7 +73,7 @@ namespace Portal
             }
             else
             {
-                int num2 = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9134));
+                int num2 = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9134), num);
                 if (num2 < 0)
                 {
                     result = null;
@@ -101,7 +99,7 @@ namespace Portal
             else
             {
                 // This uses the same end marker as getFormAddPage. Only the start marker differs.
-                int num2 = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9134));
+                int num2 = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9134), num);
                 if (num2 < 0)
                 {
                     result = null;
@@ -261,8 +259,9 @@ namespace Portal
                 httpWebResponse.Cookies = httpWebRequest.CookieContainer.GetCookies(httpWebRequest.RequestUri);
                 result = string.IsNullOrEmpty(this.getLoginFromResponse(httpWebResponse));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.errMsg = ex.Message;
                 result = false;
             }
             return result;
@@ -303,8 +302,9 @@ namespace Portal
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.errMsg = ex.Message;
                 text = "";
             }
             return text;
@@ -340,8 +340,9 @@ namespace Portal
                     text = WebHelper.getId(fromResponse);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.errMsg = ex.Message;
                 text = "";
             }
             return text;
@@ -427,6 +428,7 @@ namespace Portal
                     // its markers or through Substring.
                     return !string.IsNullOrEmpty(WebHelper.getFormLogin(content));
                 }
+                httpWebResponse.Close();
             }
             catch
             {
@@ -458,6 +460,7 @@ namespace Portal
                     }
                     return !string.IsNullOrEmpty(WebHelper.getFormAddPage(content));
                 }
+                httpWebResponse.Close();
             }
             catch (Exception)
             {

@@ -47,7 +47,7 @@ namespace Portal
         DocAttachedBLL docBll = new DocAttachedBLL();
         int saveState = 0;
         WebBrowser webDocAttached = new WebBrowser();
-        Maticsoft.DBUtility.DbHelperSQLP DbHelperSQLP_9556 = new Maticsoft.DBUtility.DbHelperSQLP("Data Source=203.0.113.55;Initial Catalog=CustomsRegister;Persist Security Info=True;User ID=sa;Password=<password>");
+        Maticsoft.DBUtility.DbHelperSQLP DbHelperSQLP_9556 = new Maticsoft.DBUtility.DbHelperSQLP("CustomsRegister");//连接串(含账号)在App.config的CustomsRegister中配置
 
         int errorCount = 0;//错误扫描次数控制，大于30次自动停止
 
@@ -121,19 +121,22 @@ namespace Portal
             {
                 if (!Directory.Exists(AppDomain.CurrentDomain.BaseDirectory + "PublicData"))
                     Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "PublicData");
-                StreamWriter file = File.CreateText(AppDomain.CurrentDomain.BaseDirectory + "WatchPath.txt");
-                file.WriteLine("<configSchem>");
+                using (StreamWriter file = File.CreateText(AppDomain.CurrentDomain.BaseDirectory + "WatchPath.txt"))
+                {
+                    file.WriteLine("<configSchem>");
 
-                file.WriteLine("<WatchPath>");
-                file.WriteLine("当前监控路径(不允许为空)：" + this.TBInPath.Text.Trim());
-                file.WriteLine("</WatchPath>");
+                    file.WriteLine("<WatchPath>");
+                    file.WriteLine("当前监控路径(不允许为空)：" + this.TBInPath.Text.Trim());
+                    file.WriteLine("</WatchPath>");
 
-                file.WriteLine("</configSchem>");
-                file.Close();
+                    file.WriteLine("</configSchem>");
+                    file.Close();
+                }
                 result = true;
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show("保存失败：" + ex.Message, "系统提示");
                 result = false;
             }
             return result;
@@ -199,9 +202,9 @@ namespace Portal
         /// </summary>
         private void ThreadRun()
         {
-            // Only a thread in the Running state is aborted; one blocked in a wait, including an
-            // Invoke to the UI, is left to finish.
-            if (trdAttached != null && trdAttached.ThreadState == ThreadState.Running)
+            // A worker still alive is aborted, also one blocked in a wait such as an Invoke to
+            // the UI, so no two runs share listDoc.
+            if (trdAttached != null && trdAttached.IsAlive)
             {
                 trdAttached.Abort();
             }
@@ -298,8 +301,8 @@ namespace Portal
                         m_urlJson = m_urlJson.Replace("<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Strict//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-strict.dtd\">", "");
                         string[] urls = m_urlJson.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 
-                        // An exception here abandons the rest of this office's responses, but the
-                        // other offices still run.
+                        // An exception here abandons the rest of this office's responses and is
+                        // logged, but the other offices still run.
                         try
                         {
                             foreach (string pp in urls)
@@ -309,7 +312,7 @@ namespace Portal
                                 // file code, and group 4 OK or NoOK. The local file name is
                                 // rebuilt as group 1 plus .pdf.
                                 Match m = Regex.Match(pp, @"(.*),([\w-$_#^+/;()&%*'?\.0-9\u4e00-\u9fa5]+),(\w[\w+\/\=]*),(OK|NoOK)");
-                                if (m.Groups.Count > 1)
+                                if (m.Success)
                                 {
                                     string fileNo = m.Groups[2].Value;
                                     string newName = m.Groups[1].Value + ".pdf";
@@ -396,7 +399,8 @@ namespace Portal
                         }
                         catch (Exception ex)
                         {
-
+                            LogHelper.WriteLog("文档上传异常" + ex.ToString());
+                            AddRows(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "文档上传异常" + ex.ToString());
                         }
                     }
 
@@ -407,6 +411,8 @@ namespace Portal
             }
             catch (WebException wex)
             {
+                LogHelper.WriteLog("文档上传异常" + wex.ToString());
+                AddRows(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "文档上传异常" + wex.ToString());
             }
             catch (Exception ex)
             {
@@ -736,6 +742,8 @@ namespace Portal
             }
             catch (Exception ex)
             {
+                if (doc != null)
+                    doc.Close();//释放源文件
                 result = false;
             }
             return result;
@@ -1185,38 +1193,45 @@ namespace Portal
             f.Delete();
 
             Document document = new Document(iTextSharp.text.PageSize.A4, 0, 0, 0, 0);
-            PdfCopy pcopy = new PdfCopy(document, new System.IO.FileStream(pdfPath, System.IO.FileMode.OpenOrCreate));
+            System.IO.FileStream output = new System.IO.FileStream(pdfPath, System.IO.FileMode.OpenOrCreate);
+            PdfCopy pcopy = new PdfCopy(document, output);
             document.Open();
-
-            foreach (var pg in pdfs)
+            try
             {
-                String file1 = pg.FileName;
-                if (pg.FileName.LastIndexOf(".jpg") > -1)
+                foreach (var pg in pdfs)
                 {
-                    file1 = cachePath + Guid.NewGuid().ToString() + ".pdf";
-                    Document mydoc = new Document(iTextSharp.text.PageSize.A4, 0, 0, 0, 0);
-                    using (FileStream fs = new FileStream(file1, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
+                    String file1 = pg.FileName;
+                    if (pg.FileName.LastIndexOf(".jpg") > -1)
                     {
-                        PdfWriter pw = PdfWriter.GetInstance(mydoc, fs);
-                        mydoc.Open();
-                        using (System.IO.FileStream url = new System.IO.FileStream(pg.FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+                        file1 = cachePath + Guid.NewGuid().ToString() + ".pdf";
+                        Document mydoc = new Document(iTextSharp.text.PageSize.A4, 0, 0, 0, 0);
+                        using (FileStream fs = new FileStream(file1, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
                         {
-                            var image = iTextSharp.text.Image.GetInstance(url);
-                            image.ScaleToFit(PageSize.A4.Width, PageSize.A4.Height);
-                            image.Alignment = iTextSharp.text.Element.ALIGN_MIDDLE;
-                            mydoc.Add(image);
+                            PdfWriter pw = PdfWriter.GetInstance(mydoc, fs);
+                            mydoc.Open();
+                            using (System.IO.FileStream url = new System.IO.FileStream(pg.FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+                            {
+                                var image = iTextSharp.text.Image.GetInstance(url);
+                                image.ScaleToFit(PageSize.A4.Width, PageSize.A4.Height);
+                                image.Alignment = iTextSharp.text.Element.ALIGN_MIDDLE;
+                                mydoc.Add(image);
+                            }
+                            mydoc.Close();
                         }
-                        mydoc.Close();
                     }
-                }
 
-                PdfReader pr = new PdfReader(file1);
-                PdfImportedPage page1 = pcopy.GetImportedPage(pr, 1);
-                pcopy.NewPage();
-                pcopy.AddPage(page1);
-                pr.Close();
+                    PdfReader pr = new PdfReader(file1);
+                    PdfImportedPage page1 = pcopy.GetImportedPage(pr, 1);
+                    pcopy.NewPage();
+                    pcopy.AddPage(page1);
+                    pr.Close();
+                }
+                document.Close();
             }
-            document.Close();
+            finally
+            {
+                output.Close();//出错时也释放输出文件
+            }
         }
 
         #endregion
