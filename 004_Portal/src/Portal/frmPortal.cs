@@ -671,6 +671,7 @@ namespace Portal
             Document doc1 = null;
             PdfCopy copy = null;
             PdfImportedPage importedPage = null;
+            System.IO.FileStream pageStream = null;
             List<PDFFileClass> pdfs = new List<PDFFileClass>();
             string outFile1 = "";
 
@@ -683,7 +684,8 @@ namespace Portal
                     string pdfName = Guid.NewGuid().ToString();
                     outFile1 = System.IO.Path.Combine(cachePath, pdfName + ".pdf");
                     doc1 = new Document();
-                    copy = new PdfCopy(doc1, new System.IO.FileStream(outFile1, System.IO.FileMode.Create));
+                    pageStream = new System.IO.FileStream(outFile1, System.IO.FileMode.Create);
+                    copy = new PdfCopy(doc1, pageStream);
                     doc1.Open();
                     importedPage = copy.GetImportedPage(doc, pageCount);
                     copy.AddPage(importedPage);
@@ -744,6 +746,8 @@ namespace Portal
             {
                 if (doc != null)
                     doc.Close();//释放源文件
+                if (pageStream != null)
+                    pageStream.Close();//释放分页文件
                 result = false;
             }
             return result;
