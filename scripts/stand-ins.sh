@@ -2,9 +2,9 @@
 # Starts (start) or stops (stop) the stand-ins Portal.exe talks to, all on 127.0.0.1:
 #   8701 update site (stubs/update-site and the built Iyond.Utility.dll, served from run/update-site
 #        by python3 -m http.server)
-#   8702 WebAttached web service (006_DocAttachedService in the IIS stand-in stubs/WebHost)
+#   8702 WebAttached web service (DocAttachedService in the IIS stand-in stubs/WebHost)
 #   8703 JSON web API and attachment upload (stubs/webapi/server.py, files kept in run/received)
-# and creates the database files from 005_DAL/schema.sql when they are missing.
+# and creates the database files from DAL/schema.sql when they are missing.
 # Logs and pids go to run/. Expects a build (dotnet build Portal.sln) to exist.
 set -u
 root=$(cd "$(dirname "$0")/.." && pwd)
@@ -30,9 +30,9 @@ wait_port() {
 
 start() {
     stop
-    mkdir -p "$root/006_DocAttachedService/App_Data" "$root/004_Portal/bin/Debug/Data"
-    for db in "$root/006_DocAttachedService/App_Data/Server.db" "$root/004_Portal/bin/Debug/Data/Local.db"; do
-        [ -e "$db" ] || sqlite3 "$db" < "$root/005_DAL/schema.sql"
+    mkdir -p "$root/DocAttachedService/App_Data" "$root/Portal/bin/Debug/Data"
+    for db in "$root/DocAttachedService/App_Data/Server.db" "$root/Portal/bin/Debug/Data/Local.db"; do
+        [ -e "$db" ] || sqlite3 "$db" < "$root/DAL/schema.sql"
     done
     rm -rf "$run/update-site" && cp -r "$root/stubs/update-site" "$run/update-site"
     cp "$root/stubs/Iyond.Utility/bin/Debug/Iyond.Utility.dll" "$run/update-site/" || return 1
@@ -43,7 +43,7 @@ start() {
     # The service's key check uses BaseBrivora, whose static controls need a display: $DISPLAY, else Xvfb.
     x="xvfb-run -a"
     [ -n "${DISPLAY:-}" ] && x=
-    (MONO_IOMAP=all $x sh -c 'echo $$ > "$0"; exec mono "$1/stubs/WebHost/bin/Debug/WebHost.exe" 8702 /DocAttachedService "$1/006_DocAttachedService"' \
+    (MONO_IOMAP=all $x sh -c 'echo $$ > "$0"; exec mono "$1/stubs/WebHost/bin/Debug/WebHost.exe" 8702 /DocAttachedService "$1/DocAttachedService"' \
         "$run/webhost.pid" "$root" > "$run/webhost.log" 2>&1 &)
     wait_port 8701 /UpdateList.xml && wait_port 8703 / && wait_port 8702 "/DocAttachedService/WebAttached.asmx?WSDL"
 }

@@ -8,7 +8,7 @@ cd "$root"
 scripts/build.sh || exit 1
 trap '"$root/scripts/stand-ins.sh" stop' EXIT
 scripts/stand-ins.sh start || exit 1
-cd 004_Portal/bin/Debug
+cd Portal/bin/Debug
 if [ -n "${DISPLAY:-}" ]; then
     MONO_IOMAP=all mono Portal.exe
 else

@@ -1,6 +1,6 @@
 /*
  * Stand-in for IDocService.dll, the document-service client that
- * 001_TORDALOR/src/IDocService/IDocService.cs calls through DllImport. Built as libIDocService.so,
+ * TORDALOR/src/IDocService/IDocService.cs calls through DllImport. Built as libIDocService.so,
  * the name Mono probes for "IDocService.dll".
  *
  * Every call reads the wrapper's request XML and answers a <response> holding retcode 000 and the

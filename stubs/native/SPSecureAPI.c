@@ -1,5 +1,5 @@
 /*
- * Stand-in for SPSecureAPI.dll, the IC-card driver that 001_TORDALOR/src/TORDALOR/SPProxy.cs
+ * Stand-in for SPSecureAPI.dll, the IC-card driver that TORDALOR/src/TORDALOR/SPProxy.cs
  * calls through DllImport. Built as libSPSecureAPI.so, the name Mono probes for "SPSecureAPI.dll".
  *
  * The reader holds one plain card: a card ID, a certificate number, an enterprise code, mode and

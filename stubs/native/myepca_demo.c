@@ -1,5 +1,5 @@
 /*
- * Stand-in for myepca_demo.dll, the CA signing key that 001_TORDALOR/src/IDocService/IDocService.cs
+ * Stand-in for myepca_demo.dll, the CA signing key that TORDALOR/src/IDocService/IDocService.cs
  * declares (iMyCA_GetCert, iMyCA_DoSignHex). Built as libmyepca_demo.so, the name Mono probes for
  * "myepca_demo.dll".
  *

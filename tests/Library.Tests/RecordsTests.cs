@@ -11,7 +11,7 @@ using Xunit;
 namespace Library.Tests
 {
     /// <summary>
-    /// Each test starts from a database file made anew from 005_DAL/schema.sql.
+    /// Each test starts from a database file made anew from DAL/schema.sql.
     /// </summary>
     public class RecordsTests
     {

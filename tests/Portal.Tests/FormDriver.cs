@@ -181,7 +181,7 @@ namespace Portal.Tests
 
         public static string ServerDb
         {
-            get { return Path.Combine(Root, "006_DocAttachedService", "App_Data", "Server.db"); }
+            get { return Path.Combine(Root, "DocAttachedService", "App_Data", "Server.db"); }
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Portal.Tests
         public void Start_without_the_updater_library_downloads_it_and_goes_on()
         {
             string dir = NewFolder();
-            foreach (string file in Directory.GetFiles(Path.Combine(Root, "004_Portal", "bin", "Debug")))
+            foreach (string file in Directory.GetFiles(Path.Combine(Root, "Portal", "bin", "Debug")))
                 File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
             File.Delete(Path.Combine(dir, "Iyond.Utility.dll"));
             File.Delete(Path.Combine(dir, "FullPcMsg.xml"));

@@ -18,7 +18,7 @@ namespace Service.Tests
 
         public WebAttachedTest()
         {
-            db.ExecuteSql(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../005_DAL/schema.sql")));
+            db.ExecuteSql(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../DAL/schema.sql")));
         }
 
         private DataTable Rows(string sql)

@@ -1,5 +1,5 @@
 // 示例程序：像调用方一样调用 BaseBrivora 的辅助方法和 BLL 的记录方法，逐项打印结果。
-// 运行：cd 003_BaseBrivora/example/bin/Debug && MONO_IOMAP=all xvfb-run -a mono BaseBrivoraExample.exe
+// 运行：cd BaseBrivora/example/bin/Debug && MONO_IOMAP=all xvfb-run -a mono BaseBrivoraExample.exe
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
