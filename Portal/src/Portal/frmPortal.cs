@@ -47,7 +47,7 @@ namespace Portal
         DocAttachedBLL docBll = new DocAttachedBLL();
         int saveState = 0;
         WebBrowser webDocAttached = new WebBrowser();
-        Maticsoft.DBUtility.DbHelperSQLP DbHelperSQLP_9556 = new Maticsoft.DBUtility.DbHelperSQLP("CustomsRegister");//连接串(含账号)在App.config的CustomsRegister中配置
+        Maticsoft.DBUtility.DbHelperSQLP DbHelperSQLP = new Maticsoft.DBUtility.DbHelperSQLP("CustomsRegister");//连接串(含账号)在App.config的CustomsRegister中配置
 
         int errorCount = 0;//错误扫描次数控制，大于30次自动停止
 
@@ -182,7 +182,7 @@ namespace Portal
 
                     // Minutes to milliseconds: the default 30 gives 1,800,000, the designer's
                     // initial interval. The first run starts at once, not after one interval.
-                    this.timerAttached.Interval = Convert.ToInt32(Convert.ToInt32(this.txtTime.Text.Trim()) * 60 * 1000);
+                    this.timerAttached.Interval = Convert.ToInt32(this.txtTime.Text.Trim()) * 60 * 1000;
                     ThreadRun();
                     this.btnStart.Text = "停止";
                 }
@@ -225,8 +225,8 @@ namespace Portal
         {
             if (this.InvokeRequired)
             {
-                InvokeTimer _IGetStringInterfaceMethod = new InvokeTimer(SetTimer);
-                this.Invoke(_IGetStringInterfaceMethod, new object[] { i });
+                InvokeTimer method = new InvokeTimer(SetTimer);
+                this.Invoke(method, new object[] { i });
             }
             else
             {
@@ -1266,8 +1266,8 @@ namespace Portal
             #region 给界面控件添加内容
             if (this.InvokeRequired)
             {
-                InvokeHandler _IGetStringInterfaceMethod = new InvokeHandler(AddRows);
-                this.Invoke(_IGetStringInterfaceMethod, new object[] { c1, c2 });
+                InvokeHandler method = new InvokeHandler(AddRows);
+                this.Invoke(method, new object[] { c1, c2 });
             }
             else
             {
@@ -1299,8 +1299,8 @@ namespace Portal
             #region 给界面控件添加内容
             if (this.InvokeRequired)
             {
-                InvokeErrorHandler _IGetStringInterfaceMethod = new InvokeErrorHandler(AddError);
-                this.Invoke(_IGetStringInterfaceMethod, new object[] { c1 });
+                InvokeErrorHandler method = new InvokeErrorHandler(AddError);
+                this.Invoke(method, new object[] { c1 });
             }
             else
             {
@@ -1325,8 +1325,8 @@ namespace Portal
             #region 给界面控件添加内容
             if (this.InvokeRequired)
             {
-                InvokeSigned _IGetStringInterfaceMethod = new InvokeSigned(Signed);
-                return this.Invoke(_IGetStringInterfaceMethod, new object[] { path, code, fileType }).ToString();
+                InvokeSigned method = new InvokeSigned(Signed);
+                return this.Invoke(method, new object[] { path, code, fileType }).ToString();
             }
             else
             {
@@ -1336,7 +1336,7 @@ namespace Portal
                 try
                 {
                     LogHelper.WriteLog("PDF文件路径：" + path + "，代码：" + code + "，类型：" + fileType);
-                    LogHelper.WriteLog(0.ToString());
+                    LogHelper.WriteLog("0");
                 }
                 catch (Exception ex)
                 {
@@ -1361,8 +1361,8 @@ namespace Portal
             #region 给界面控件添加内容
             if (this.InvokeRequired)
             {
-                InvokeStop _IGetStringInterfaceMethod = new InvokeStop(Stop);
-                this.Invoke(_IGetStringInterfaceMethod);
+                InvokeStop method = new InvokeStop(Stop);
+                this.Invoke(method);
             }
             else
             {
