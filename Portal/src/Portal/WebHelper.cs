@@ -4,7 +4,6 @@ using System.IO;
 using System.Xml;
 using System.Net;
 using System.Windows.Forms;
-using System.Runtime.CompilerServices;
 
 namespace Portal
 {
@@ -19,96 +18,87 @@ namespace Portal
         private string errMsg;
 
         #region construct
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public WebHelper()
         {
-            this.cookieContainer = null;
             this.errMsg = string.Empty;
             this.cookieContainer = new CookieContainer();
         }
         #endregion
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetErrorMessage()
         {
             return this.errMsg;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static string getFormLogin(string content)
         {
-            int num = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9034));
+            int start = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9034));
             string result;
-            if (num < 0)
+            if (start < 0)
             {
                 result = null;
             }
             else
             {
-                int num2 = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9076), num);
-                if (num2 < 0)
+                int end = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9076), start);
+                if (end < 0)
                 {
                     result = null;
                 }
                 else
                 {
-                    // The end marker is searched from num, so one earlier in the page is passed
-                    // over. Example: num=100 and num2=400 give Substring(100, 307), which runs
-                    // through the 7 characters that begin at num2.
-                    string text = content.Substring(num, num2 + 7 - num);
-                    result = text;
+                    // The end marker is searched from start, so one earlier in the page is passed
+                    // over. Example: start=100 and end=400 give Substring(100, 307), which runs
+                    // through the 7 characters that begin at end.
+                    result = content.Substring(start, end + 7 - start);
                 }
             }
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static string getFormAddPage(string content)
         {
-            int num = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9094));
+            int start = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9094));
             string result;
-            if (num < 0)
+            if (start < 0)
             {
                 result = null;
             }
             else
             {
-                int num2 = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9134), num);
-                if (num2 < 0)
+                int end = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9134), start);
+                if (end < 0)
                 {
                     result = null;
                 }
                 else
                 {
-                    string text = content.Substring(num, num2 + 7 - num);
-                    result = text;
+                    result = content.Substring(start, end + 7 - start);
                 }
             }
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static XmlDocument getFormXml(string content)
         {
-            int num = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9152));
+            int start = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9152));
             XmlDocument result;
-            if (num < 0)
+            if (start < 0)
             {
                 result = null;
             }
             else
             {
                 // This uses the same end marker as getFormAddPage. Only the start marker differs.
-                int num2 = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9134), num);
-                if (num2 < 0)
+                int end = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9134), start);
+                if (end < 0)
                 {
                     result = null;
                 }
                 else
                 {
-                    string text = content.Substring(num, num2 + 7 - num);
-                    XmlDocument xmlDocument = null;
-                    xmlDocument = new XmlDocument();
+                    string text = content.Substring(start, end + 7 - start);
+                    XmlDocument xmlDocument = new XmlDocument();
                     // LoadXml throws on text that is not well-formed XML, and nothing here catches
                     // it.
                     xmlDocument.LoadXml(text);
@@ -118,12 +108,11 @@ namespace Portal
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static string getId(string content)
         {
-            int num = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9184));
+            int start = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9184));
             string result;
-            if (num < 0)
+            if (start < 0)
             {
                 result = null;
             }
@@ -136,24 +125,23 @@ namespace Portal
                 // and return an empty string.
                 for (int i = 0; i < 18; i++)
                 {
-                    string text2 = content.Substring(num + 17 + i, 1);
-                    if (text2 == e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(4598))
+                    string ch = content.Substring(start + 17 + i, 1);
+                    if (ch == e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(4598))
                     {
                         break;
                     }
-                    text += text2;
+                    text += ch;
                 }
                 result = text;
             }
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static string getSignTime(string content)
         {
-            int num = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9222));
+            int start = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9222));
             string result;
-            if (num < 0)
+            if (start < 0)
             {
                 result = null;
             }
@@ -163,24 +151,23 @@ namespace Portal
                 // Same scan as getId: at most 15 characters, starting 23 past the marker.
                 for (int i = 0; i < 15; i++)
                 {
-                    string text2 = content.Substring(num + 23 + i, 1);
-                    if (text2 == e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(4598))
+                    string ch = content.Substring(start + 23 + i, 1);
+                    if (ch == e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(4598))
                     {
                         break;
                     }
-                    text += text2;
+                    text += ch;
                 }
                 result = text;
             }
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static string getCode(string content)
         {
-            int num = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9272));
+            int start = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9272));
             string result;
-            if (num < 0)
+            if (start < 0)
             {
                 result = null;
             }
@@ -190,24 +177,23 @@ namespace Portal
                 // At most 17 characters, starting 23 past the marker.
                 for (int i = 0; i < 17; i++)
                 {
-                    string text2 = content.Substring(num + 23 + i, 1);
-                    if (text2 == e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(4598))
+                    string ch = content.Substring(start + 23 + i, 1);
+                    if (ch == e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(4598))
                     {
                         break;
                     }
-                    text += text2;
+                    text += ch;
                 }
                 result = text;
             }
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static string getFileType(string content)
         {
-            int num = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9322));
+            int start = content.IndexOf(e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9322));
             string result;
-            if (num < 0)
+            if (start < 0)
             {
                 result = null;
             }
@@ -217,19 +203,18 @@ namespace Portal
                 // At most 17 characters, starting 27 past the marker.
                 for (int i = 0; i < 17; i++)
                 {
-                    string text2 = content.Substring(num + 27 + i, 1);
-                    if (text2 == e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(4598))
+                    string ch = content.Substring(start + 27 + i, 1);
+                    if (ch == e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(4598))
                     {
                         break;
                     }
-                    text += text2;
+                    text += ch;
                 }
                 result = text;
             }
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool Loagin(string url, string data)
         {
             bool result;
@@ -245,10 +230,9 @@ namespace Portal
                 httpWebRequest.ContentType = e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9380);
                 // The length must be the UTF-8 byte count, not data.Length. For example, "é" is 1
                 // character but 2 bytes.
-                httpWebRequest.ContentLength = (long)bytes.Length;
+                httpWebRequest.ContentLength = bytes.Length;
                 httpWebRequest.Method = e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9450);
-                Stream requestStream;
-                using (requestStream = httpWebRequest.GetRequestStream())
+                using (Stream requestStream = httpWebRequest.GetRequestStream())
                 {
                     requestStream.Write(bytes, 0, bytes.Length);
                     requestStream.Close();
@@ -267,7 +251,6 @@ namespace Portal
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string Save(string url, string data)
         {
             string text = "";
@@ -279,10 +262,9 @@ namespace Portal
                 httpWebRequest.CookieContainer = this.cookieContainer;
                 httpWebRequest.AllowAutoRedirect = false;
                 httpWebRequest.ContentType = e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9380);
-                httpWebRequest.ContentLength = (long)bytes.Length;
+                httpWebRequest.ContentLength = bytes.Length;
                 httpWebRequest.Method = e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9450);
-                Stream requestStream;
-                using (requestStream = httpWebRequest.GetRequestStream())
+                using (Stream requestStream = httpWebRequest.GetRequestStream())
                 {
                     requestStream.Write(bytes, 0, bytes.Length);
                     requestStream.Close();
@@ -310,7 +292,6 @@ namespace Portal
             return text;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string Upload(string url, string data)
         {
             string text = "";
@@ -322,10 +303,9 @@ namespace Portal
                 httpWebRequest.CookieContainer = this.cookieContainer;
                 httpWebRequest.AllowAutoRedirect = false;
                 httpWebRequest.ContentType = e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9380);
-                httpWebRequest.ContentLength = (long)bytes.Length;
+                httpWebRequest.ContentLength = bytes.Length;
                 httpWebRequest.Method = e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9450);
-                Stream requestStream;
-                using (requestStream = httpWebRequest.GetRequestStream())
+                using (Stream requestStream = httpWebRequest.GetRequestStream())
                 {
                     requestStream.Write(bytes, 0, bytes.Length);
                     requestStream.Close();
@@ -348,15 +328,12 @@ namespace Portal
             return text;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private string getLoginFromResponse(HttpWebResponse resp)
         {
             string content = null;
-            Stream responseStream;
-            using (responseStream = resp.GetResponseStream())
+            using (Stream responseStream = resp.GetResponseStream())
             {
-                TextReader textReader;
-                using (textReader = new StreamReader(responseStream, Encoding.UTF8))
+                using (TextReader textReader = new StreamReader(responseStream, Encoding.UTF8))
                 {
                     content = textReader.ReadToEnd();
                     textReader.Close();
@@ -366,15 +343,12 @@ namespace Portal
             return WebHelper.getFormLogin(content);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private string getServiceUploadFromResponse(HttpWebResponse resp, int flag)
         {
             string content = null;
-            Stream responseStream;
-            using (responseStream = resp.GetResponseStream())
+            using (Stream responseStream = resp.GetResponseStream())
             {
-                TextReader textReader;
-                using (textReader = new StreamReader(responseStream, Encoding.UTF8))
+                using (TextReader textReader = new StreamReader(responseStream, Encoding.UTF8))
                 {
                     content = textReader.ReadToEnd();
                     textReader.Close();
@@ -384,15 +358,12 @@ namespace Portal
             return WebHelper.getFormAddPage(content);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private string getFromResponse(HttpWebResponse resp)
         {
             string result = null;
-            Stream responseStream;
-            using (responseStream = resp.GetResponseStream())
+            using (Stream responseStream = resp.GetResponseStream())
             {
-                TextReader textReader;
-                using (textReader = new StreamReader(responseStream, Encoding.UTF8))
+                using (TextReader textReader = new StreamReader(responseStream, Encoding.UTF8))
                 {
                     result = textReader.ReadToEnd();
                     textReader.Close();
@@ -402,7 +373,6 @@ namespace Portal
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool HomePage(string url)
         {
             try
@@ -436,7 +406,6 @@ namespace Portal
             return false;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool GetAddPage(string url)
         {
             try
