@@ -1,7 +1,6 @@
 using System.CodeDom.Compiler;
 using System.Configuration;
 using System.Diagnostics;
-using System.Runtime.CompilerServices;
 
 namespace Portal.Properties
 {
@@ -12,19 +11,16 @@ namespace Portal.Properties
 
 		public static Settings Default
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return Portal.Properties.Settings.defaultInstance;
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public Settings()
 		{
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		static Settings()
 		{
 			Portal.Properties.Settings.defaultInstance = (Settings)SettingsBase.Synchronized(new Portal.Properties.Settings());
@@ -33,7 +29,6 @@ namespace Portal.Properties
 		[DebuggerNonUserCode, ApplicationScopedSetting, DefaultSettingValue("http://docs.example/DocAttachedService/WebAttached.asmx"), SpecialSetting(SpecialSetting.WebServiceUrl)]
 		public string Portal_DocAttachedService_WebAttached
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return (string)this[e5d1OZESgxkHKTAiuF.eqqrt5LE3cVaS2s6Kr.e8Z2cyNK3(9468)];
