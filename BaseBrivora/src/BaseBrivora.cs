@@ -152,7 +152,7 @@ namespace BaseBrivora
             //1.打印DGV的标题
             if (CurrentPagePos == 1)
             {
-                e.Graphics.DrawString(printtitle, fontpagetitle, Brushes.Black, (PointF)new Point(leftpos, toppos - 30));
+                e.Graphics.DrawString(printtitle, fontpagetitle, Brushes.Black, new Point(leftpos, toppos - 30));
             }
             //2.水平表格的横向线
             int dgvcellwidth = 0;
@@ -182,7 +182,7 @@ namespace BaseBrivora
             }
             //4.打印标题
             if(isPrintIndex)
-                e.Graphics.DrawString("序号", fonttitle, Brushes.Black, (PointF)new Point(leftpos + 5, toppos + 5));
+                e.Graphics.DrawString("序号", fonttitle, Brushes.Black, new Point(leftpos + 5, toppos + 5));
             dgvcellwidthtotal = 0;
             for (int i = 0; i < colName.Length; i++)
             {
@@ -192,7 +192,7 @@ namespace BaseBrivora
                 }
                 dgvcellwidthtotal = dgvcellwidthtotal + leftpos + indexpos;
                 e.Graphics.DrawString(GetValue(printdgv.Columns[colName[i]].HeaderText), fonttitle, 
-                    Brushes.Black, (PointF)new Point(dgvcellwidthtotal,toppos+ 10));
+                    Brushes.Black, new Point(dgvcellwidthtotal,toppos+ 10));
                 dgvcellwidthtotal = 0;
             }
             //5.打印表格具体内容
@@ -204,7 +204,7 @@ namespace BaseBrivora
                     break;
                 if(isPrintIndex)
                     e.Graphics.DrawString(Convert.ToString(Currentrowpos + 1), font, Brushes.Black,
-                    (PointF)new Point(leftpos + 10, toppos + 10 + printrow * RowHeight));
+                    new Point(leftpos + 10, toppos + 10 + printrow * RowHeight));
                 for (int j = 0; j < colName.Length; j++)
                 {
                     for (int k = 0; k < j; k++)
@@ -213,7 +213,7 @@ namespace BaseBrivora
                     }
                     dgvcellwidthtotal = dgvcellwidthtotal + leftpos + indexpos;
                     e.Graphics.DrawString(GetValue(printdgv[colName[j], Currentrowpos].EditedFormattedValue), font, Brushes.Black,
-                        (PointF)new Point(dgvcellwidthtotal, toppos + 10 + printrow * RowHeight));
+                        new Point(dgvcellwidthtotal, toppos + 10 + printrow * RowHeight));
                     dgvcellwidthtotal = 0;
                 }
                 printrow++;
@@ -221,7 +221,7 @@ namespace BaseBrivora
             }
             e.Graphics.DrawString("制单人:"+author+"    当前" + CurrentPagePos.ToString() + "页,共" + pagecount.ToString() +
                 "页     ",
-                font, Brushes.Black, (PointF)new Point(leftpos, toppos + totalheight + 5));
+                font, Brushes.Black, new Point(leftpos, toppos + totalheight + 5));
             if (CurrentPagePos < pagecount)
             {
                 e.HasMorePages = true;
@@ -1041,8 +1041,8 @@ namespace BaseBrivora
                     dgvobjectchild = new DataGridViewColumnObject();
                     dgvobjectchild.ColumnName = dgvco.Name;
                     //将dgvx转成    FORMNAME.DGVXNAME
-                    dgvobjectchild.DataGridViewName = ((Control)dgv).FindForm().Name.ToUpper() + "." + ((Control)dgv).Name.ToUpper();
-                    dgvobjectchild.FullName = ((Control)dgv).FindForm().Name.ToUpper() + "." + ((Control)dgv).Name.ToUpper() + "." + dgvco.Name.ToUpper();
+                    dgvobjectchild.DataGridViewName = dgv.FindForm().Name.ToUpper() + "." + dgv.Name.ToUpper();
+                    dgvobjectchild.FullName = dgv.FindForm().Name.ToUpper() + "." + dgv.Name.ToUpper() + "." + dgvco.Name.ToUpper();
                     dgvobjectchild.HeadText = dgvco.HeaderText;
                     dgvobjectchild.IsOut = true;
                     dgvobjectchild.IsPrint = true;
@@ -1136,7 +1136,7 @@ namespace BaseBrivora
                 }
             }
             //2.将其他datagridview中已有，而此datagridview没有的列全部删除掉
-            string datagridviewname = ((Control)dgv).FindForm().Name.ToUpper() + "." + ((Control)dgv).Name.ToUpper();
+            string datagridviewname = dgv.FindForm().Name.ToUpper() + "." + dgv.Name.ToUpper();
             for (int i = 0; i < dgvcsc.ListDataGridViewColumnObject.Count; i++)
             {
                 IEnumerable<DataGridViewColumnObject> q = from j in temp

@@ -77,7 +77,7 @@ namespace TORDALOR
         /// Base buffer size in bytes for driver output. Each call passes it in and gets the actual
         /// length back.
         /// </summary>
-        private static uint INIT_LEN = (uint)1024;
+        private static uint INIT_LEN = 1024;
         private static String initEnvPriority = string.Empty;
 
         private static String m_icCode = string.Empty;
