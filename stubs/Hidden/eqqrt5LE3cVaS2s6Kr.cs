@@ -1,5 +1,5 @@
-// Stand-in for the obfuscator's hidden-string reader that the first commit lacks. The strings it
-// would return are not decoded here: every call throws, and no job goes through it.
+// Stand-in for the obfuscator's hidden-string reader that the project lacks. The strings it
+// would return are not decoded here: every call throws, and no feature goes through it.
 using System;
 
 namespace e5d1OZESgxkHKTAiuF

@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""Stand-in for the two outside HTTP endpoints Portal.exe posts to (not in the first commit):
+"""Stand-in for the two outside HTTP endpoints Portal.exe posts to (not part of this project):
 
 POST /api/DeclarationAttach  the JSON web API of DAL.WebAPIUnit.ADD_webapi. The body is the JSON
     list that WebAPIUnit.getJsonStr makes; for each document it answers
